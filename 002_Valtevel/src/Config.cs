@@ -1,0 +1,26 @@
+namespace Valtevel
+{
+    public static class Config
+    {
+        public const string DefalutPinCode = "0000";
+        /// <summary>
+        /// Failed PIN attempts allowed in total; warnings start after
+        /// MaxPinRepeatCountBeforeWarning failures.
+        /// </summary>
+        public const int MaxPinRepeatCount = 10;
+        public const int MaxPinRepeatCountBeforeWarning = 3;
+
+        public const int DefaultPlaylogReportPeriodMin = 5;
+        /// <summary>
+        /// Same span as the report period in seconds: 300 s equals 5 min.
+        /// </summary>
+        public const int DefaultPlaylogMinDurationSec = 300;
+        
+        public const string RestRpcUrl = "http://go.tvservice.example/mobile";
+
+        public const string DefaultRegistrationEmail = "sales@tvprovider.example";
+
+        public const string HockeyAppAndroidKey = "<HOCKEYAPP_ANDROID_APP_ID>";
+        public const string HockeyAppiOSKey = "<HOCKEYAPP_IOS_APP_ID>";
+    }
+}

@@ -1,0 +1,11 @@
+namespace Valtevel.Utils.UserHelpers
+{
+	public static class DeviceInfoHelper
+	{
+		public static string GenerateUserPersonalUdid(string udid, string login)
+		{
+			return login + "_" + udid;
+		}
+
+	}
+}

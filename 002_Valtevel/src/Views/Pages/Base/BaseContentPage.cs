@@ -1,0 +1,44 @@
+using Valtevel.Enums.Screen;
+using Rg.Forms.Views.Pages.RgPage;
+using Xamarin.Forms;
+using Rg.FreshMvvm.Pages;
+
+namespace Valtevel.Views.Pages.Base
+{
+    /// <summary>
+    /// Page that reports whether it is laid out upright or sideways through a bindable property.
+    /// </summary>
+    public class BaseContentPage : RgFreshContentPage
+    {   public static readonly BindableProperty PageOrientaionProperty = BindableProperty.Create(
+           nameof(PageOrientaion),
+           typeof(Orientation),
+           typeof(BaseContentPage),
+           Orientation.Portrait,
+           BindingMode.OneWayToSource);
+
+        /// <summary>
+        /// OneWayToSource binding pushes this value to the view model; the setter is private so
+        /// only size changes update it.
+        /// </summary>
+        public Orientation PageOrientaion
+        {
+            get { return (Orientation)GetValue(PageOrientaionProperty); }
+            private set
+            {
+                SetValue(PageOrientaionProperty, value);
+            }
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            // A square size (height equal to width) counts as landscape.
+            Orientation pageOrientation = height > width
+                ? Orientation.Portrait
+                : Orientation.Landscape;
+            PageOrientaion = pageOrientation;
+        }
+
+
+    }
+}
