@@ -1,0 +1,6 @@
+namespace Valtevel.Models.Rest.Playlog
+{
+    public class ReportPlaylogResponse
+    {
+    }
+}
