@@ -28,6 +28,11 @@ namespace Rg.Forms.Enumerables.StateContainer
         /// <summary>
         /// When data is not found.
         /// </summary>
-        NoData = 4
+        NoData = 4,
+
+        /// <summary>
+        /// When the state cannot be told; no view is shown.
+        /// </summary>
+        Unknown = 5
     }
 }

@@ -54,9 +54,9 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
             {
                 if (_currentPageConfig != null)
                 {
-                    Layout.LayoutChildIntoBoundingRegion(_currentPageConfig.Page, new Rectangle(x, y, width, height));
+                    Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_currentPageConfig.Page, new Rectangle(x, y, width, height));
                 }
-                Layout.LayoutChildIntoBoundingRegion(_tabContainer, new Rectangle(x, height, width, 1));
+                Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_tabContainer, new Rectangle(x, height, width, 1));
             }
             else
             {
@@ -64,10 +64,10 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
                 {
                     // For example, height 600 with a 50-unit bar gives the page 0–550 and the bar
                     // 550–600.
-                    Layout.LayoutChildIntoBoundingRegion(_currentPageConfig.Page, 
+                    Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_currentPageConfig.Page, 
                         new Rectangle(x, y, width, height - tabbarHeight));
                 }
-                Layout.LayoutChildIntoBoundingRegion(_tabContainer, 
+                Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(_tabContainer, 
                     new Rectangle(x, height - tabbarHeight, width, tabbarHeight));
             }
         }

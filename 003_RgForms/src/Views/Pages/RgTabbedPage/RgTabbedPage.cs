@@ -216,7 +216,7 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
             double width = containerBound.Width / tabsCount;
             double x = width * index;
             var tabbound = new Rectangle(x, containerBound.Y, width, containerBound.Height);
-            Layout.LayoutChildIntoBoundingRegion(element, tabbound);
+            Xamarin.Forms.Layout.LayoutChildIntoBoundingRegion(element, tabbound);
         }
 
         protected internal virtual void LayoutTabs(Layout<View> container,
