@@ -44,6 +44,20 @@ namespace Rg.Forms
             if (false.Equals(true))
             {
                 new Platform.Renderers.RgLabelRenderer();
+                new Platform.Renderers.RgEntryRenderer();
+                new Platform.Renderers.RgPickerRenderer();
+                new Platform.Renderers.RgDatePickerRenderer();
+                new Platform.Renderers.RgCheckBoxRenderer();
+                new Platform.Renderers.ButtonBarRenderer();
+                new Platform.Renderers.RgGesturesViewRenderer();
+                new Platform.Renderers.RgListViewRenderer();
+
+                // Effects
+                new Platform.Effects.BorderEffect();
+
+                // Services
+                new Droid.Utils.App.DroidAppUtil();
+                new Droid.Utils.Location.DroidLocationUtil();
             }
         }
 

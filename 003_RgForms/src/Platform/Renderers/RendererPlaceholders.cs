@@ -2,7 +2,7 @@ namespace Rg.Forms.Platform.Renderers
 {
     /// <summary>
     /// Stands for the platform's gestures view renderer in <see cref="Xamarin.Forms.RenderWithAttribute"/>;
-    /// each platform registers its renderer for this type.
+    /// each platform registers its renderer for the control itself.
     /// </summary>
     public sealed class _RgGesturesViewRenderer
     {

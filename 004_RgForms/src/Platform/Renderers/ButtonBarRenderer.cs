@@ -9,6 +9,8 @@ using Rg.Forms.Views.Controls.Bars.ButtonBar;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(ButtonBar), typeof(Rg.Forms.Platform.Renderers.ButtonBarRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     /// <summary>

@@ -9,6 +9,8 @@ using Rg.Forms.Views.Controls.Selectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RgCheckBox), typeof(Rg.Forms.Platform.Renderers.RgCheckBoxRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     /// <summary>

@@ -4,6 +4,8 @@ using Rg.Forms.Views.Controls.Selectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RgDatePicker), typeof(Rg.Forms.Platform.Renderers.RgDatePickerRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     public class RgDatePickerRenderer : DatePickerRenderer

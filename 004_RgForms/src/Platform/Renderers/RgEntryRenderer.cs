@@ -7,6 +7,8 @@ using Xamarin.Forms.Platform.Android;
 
 using _Entry = Rg.Forms.Views.Controls.Entries.RgEntry;
 
+[assembly: ExportRenderer(typeof(_Entry), typeof(Rg.Forms.Platform.Renderers.RgEntryRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     public class RgEntryRenderer : EntryRenderer

@@ -16,6 +16,8 @@ using Xamarin.Forms.Platform.Android;
 
 using View = Android.Views.View;
 
+[assembly: ExportRenderer(typeof(RgGesturesView), typeof(Rg.Forms.Platform.Renderers.RgGesturesViewRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     /// <summary>
@@ -91,17 +93,17 @@ namespace Rg.Forms.Platform.Renderers
             switch (e.Action)
             {
                 case MotionEventActions.Down:
-                    action = MotionActions.Started;
+                    action = MotionActions.Down;
                     break;
                 case MotionEventActions.Up:
                     HideKeyboard();
-                    action = MotionActions.Ended;
+                    action = MotionActions.Up;
                     break;
                 case MotionEventActions.Move:
-                    action = MotionActions.Moved;
+                    action = MotionActions.Move;
                     break;
                 case MotionEventActions.Cancel:
-                    action = MotionActions.Cancelled;
+                    action = MotionActions.Cancel;
                     break;
             }
 

@@ -4,6 +4,8 @@ using Rg.Forms.Views.Controls.Labels;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RgLabel), typeof(Rg.Forms.Platform.Renderers.RgLabelRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     public class RgLabelRenderer : LabelRenderer

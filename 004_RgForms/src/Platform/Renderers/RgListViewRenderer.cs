@@ -8,6 +8,8 @@ using ScreenHelper = Rg.Forms.Droid.Helpers.ScreenHelper;
 using ObjectTypeHelper = Rg.Forms.Droid.Helpers.ObjectTypeHelper;
 using MotionActions = Rg.Forms.Enumerables.Gestures.MotionActions;
 
+[assembly: ExportRenderer(typeof(Rg.Forms.Views.Controls.Lists.RgListView), typeof(Rg.Forms.Platform.Renderers.RgListViewRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     /// <summary>
@@ -123,7 +125,7 @@ namespace Rg.Forms.Platform.Renderers
             }
             // On API 21 and above, unselected rows with the Tapped background type are left
             // without the highlight from this method.
-            if (item.BackgroundType == Forms.Enumerables.ListViews.RgViewCallBackgroundType.Tapped && !item.Selected && (int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (item.BackgroundType == Rg.Forms.Enumerables.ListViews.RgViewCallBackgroundType.Soft && !item.Selected && (int)Android.OS.Build.VERSION.SdkInt >= 21)
             {
                 return;
             }

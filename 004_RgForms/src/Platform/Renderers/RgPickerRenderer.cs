@@ -5,6 +5,8 @@ using Rg.Forms.Views.Controls.Selectors;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(RgPicker), typeof(Rg.Forms.Platform.Renderers.RgPickerRenderer))]
+
 namespace Rg.Forms.Platform.Renderers
 {
     public class RgPickerRenderer : Xamarin.Forms.Platform.Android.AppCompat.PickerRenderer
