@@ -110,28 +110,24 @@ namespace Valtevel
             navigationpage.AddPage<CategoriesPageModel>(
                 new TabContext(Valtevel.Resources.AppResources.Categories, "home.png", "home_selected.png")
                 , null
-                , isrequireuserauthenticated: true
-                , isshowwithnavigationpage: true);
+                , isNavigation: true);
 
             // The same page model backs two tabs; the init action sets the favourites or search
             // mode.
             navigationpage.AddPage<ChannelsPageModel>(
                 new TabContext(Valtevel.Resources.AppResources.Favorites, "heart.png", "heart_selected.png")
                 , model => model.IsFavorites = true
-                , isrequireuserauthenticated: true
-                , isshowwithnavigationpage: true);
+                , isNavigation: true);
 
             navigationpage.AddPage<ChannelsPageModel>(
                 new TabContext(Valtevel.Resources.AppResources.Search, "magnifier.png", "magnifier_selected.png")
                 , model => model.IsSearch = true
-                , isrequireuserauthenticated:true
-                , isshowwithnavigationpage:true);
+                , isNavigation: true);
 
             navigationpage.AddPage<SettingsPageModel>(
                 new TabContext(Valtevel.Resources.AppResources.Settings, "settings.png", "settings_selected.png")
                 , null
-                , isrequireuserauthenticated: true
-                , isshowwithnavigationpage: true);
+                , isNavigation: true);
 
             orientationpage.CurrentPage = navigationpage;
 
@@ -145,7 +141,7 @@ namespace Valtevel
 
             orientationpage.CurrentPage = new FreshNavigationContainer(loginpage);
 
-            MainPage = new FreshNavigationContainer(loginpage);
+            MainPage = orientationpage;
         }
 
         private void InitializeRestService()

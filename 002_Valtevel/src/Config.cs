@@ -10,13 +10,16 @@ namespace Valtevel
         public const int MaxPinRepeatCount = 10;
         public const int MaxPinRepeatCountBeforeWarning = 3;
 
-        public const int DefaultPlaylogReportPeriodMin = 5;
+        public static int DefaultPlaylogReportPeriodMin { get; set; } = 5;
         /// <summary>
         /// Same span as the report period in seconds: 300 s equals 5 min.
         /// </summary>
-        public const int DefaultPlaylogMinDurationSec = 300;
+        public static int DefaultPlaylogMinDurationSec { get; set; } = 300;
         
-        public const string RestRpcUrl = "http://go.tvservice.example/mobile";
+        /// <summary>
+        /// The operator's JSON-RPC endpoint; a run may point it elsewhere before the app starts.
+        /// </summary>
+        public static string RestRpcUrl { get; set; } = "http://go.tvservice.example/mobile";
 
         public const string DefaultRegistrationEmail = "sales@tvprovider.example";
 

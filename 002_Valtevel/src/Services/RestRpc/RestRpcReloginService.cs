@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Net;
+using Newtonsoft.Json.Linq;
 using System.Threading.Tasks;
 using FreshMvvm;
 using Valtevel.Enums.Rest;
@@ -33,6 +35,15 @@ namespace Valtevel.Services.RestRpc
                 if (loginResponse.IsSuccess)
                 {
                     SetSessionId(loginResponse.Response.Result.SessionId);
+                    // The retried request still holds the session id it was built with.
+                    if (request.Params is IDictionary<string, object> parameters)
+                    {
+                        parameters[SessionIdKey] = SessionId;
+                    }
+                    else if (request.Params is JObject jparameters)
+                    {
+                        jparameters[SessionIdKey] = SessionId;
+                    }
                     return true;
                 }
             }

@@ -52,7 +52,7 @@ namespace Valtevel.Services.RestRpc
             try
             {
                 httpResult = await handler.PostAsync(
-					$"http://go.iptv-operator.example/mobile", 
+					Config.RestRpcUrl, 
                     new StringContent(serializedMessage, Encoding.UTF8, RpcContentType));
             }
             catch (Exception ex) when (ex is WebException || ex is TaskCanceledException || ex is IOException || ex is HttpRequestException)

@@ -32,7 +32,7 @@ namespace Valtevel.ViewModels.Pages
 
         protected override void UpdateScreenOrinetation()
         {
-            OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.Unspecified;
+            OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.User;
         }
     }
 }

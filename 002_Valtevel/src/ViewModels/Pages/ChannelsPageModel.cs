@@ -1,5 +1,4 @@
 using Valtevel.Abstractions.Ui;
-using Valtevel.Constants;
 using Valtevel.Events.Timers;
 using Valtevel.Extensions.List;
 using Valtevel.Extensions.Popup;
@@ -246,7 +245,7 @@ namespace Valtevel.ViewModels.Pages
 
         protected override void UpdateScreenOrinetation()
         {
-            OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.Default;
+            OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.User;
         }
 
 

@@ -7,7 +7,6 @@ using Valtevel.Resources;
 using Valtevel.Services.Rest;
 using Valtevel.Utils.UserHelpers;
 using Valtevel.ViewModels.Pages.Base;
-using Valtevel.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -350,7 +349,7 @@ namespace Valtevel.ViewModels.Pages
                              $"Email: {Email}\n" +
                              $"{AppResources.Phone}: {PhoneNumber}\n";
 
-            const string receiver = "sales@company.example";
+            const string receiver = Config.DefaultRegistrationEmail;
 
             var sendIsSuccess = _emailService.SendEmail(receiver, "Registration user: " + FullName, message);
 

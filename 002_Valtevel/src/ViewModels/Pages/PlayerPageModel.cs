@@ -21,7 +21,6 @@ using Valtevel.Services.Time;
 using Valtevel.Services.Timers;
 using Valtevel.Services.Url;
 using Valtevel.ViewModels.Pages.Base;
-using Rg.Forms.Abstractions.Services;
 using Rg.Forms.Enumerables.Device;
 using Rg.Forms.Events.Device;
 using Rg.Forms.Extensions.Device;
@@ -377,7 +376,7 @@ namespace Valtevel.ViewModels.Pages
         public override void Init(object initData)
         {
             base.Init(initData);
-            _currentScreenOrientation = RequestScreenOrientation.Auto;
+            _currentScreenOrientation = RequestScreenOrientation.User;
 
             // A MaxValue position means live, and in that case the timer keeps its own base
             // instead of being anchored to MaxValue.
@@ -479,13 +478,13 @@ namespace Valtevel.ViewModels.Pages
 
         private void OnFullScreen()
         {
-            if (_currentScreenOrientation == RequestScreenOrientation.Auto)
+            if (_currentScreenOrientation == RequestScreenOrientation.User)
             {
                 _currentScreenOrientation = RequestScreenOrientation.Landscape;
             }
             else
             {
-                _currentScreenOrientation = RequestScreenOrientation.Auto;
+                _currentScreenOrientation = RequestScreenOrientation.User;
             }
             UpdateScreenOrinetation();
         }
@@ -507,7 +506,7 @@ namespace Valtevel.ViewModels.Pages
                 case DeviceOrientation.Portrait:
                     // Turning the device back to portrait returns to Auto, which also cancels full
                     // screen.
-                    orientation = RequestScreenOrientation.Auto;
+                    orientation = RequestScreenOrientation.User;
                     break;
                 case DeviceOrientation.LandscapeRight:
                     orientation = RequestScreenOrientation.ReverseLandscape;

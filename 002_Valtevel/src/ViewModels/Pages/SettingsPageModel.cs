@@ -8,7 +8,6 @@ using Valtevel.Services.Rest;
 using Valtevel.ViewModels.Pages.Base;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
-using Rg.Forms.Abstractions.Services;
 using Rg.Forms.Enumerables.StateContainer;
 
 namespace Valtevel.ViewModels.Pages
@@ -129,7 +128,7 @@ namespace Valtevel.ViewModels.Pages
         protected override void ViewIsDisappearing(object sender, System.EventArgs e)
         {
             base.ViewIsDisappearing(sender, e);
-            ContentState = States.Idle;
+            ContentState = States.Loading;
             ResetAllFields();
         }
 
@@ -139,7 +138,7 @@ namespace Valtevel.ViewModels.Pages
 
         private async void UpdateCurrentPin()
         {
-            ContentState = States.Idle;
+            ContentState = States.Loading;
             var response = await _userInfoRestService.GetProfiles();
             if (response.IsSuccess)
             {
@@ -148,13 +147,13 @@ namespace Valtevel.ViewModels.Pages
                 // managed here. It stays null if there is none.
                 ProfileModel profile = profilesList?.FirstOrDefault(model => model.AgeLimit >= 18);
                 _currentProfile = profile;
-                ContentState = States.Contents;
+                ContentState = States.Normal;
             }
             else
             {
                 // A 200 status that is still not a success is shown as an empty state. Any other
                 // failure is shown as an error.
-                ContentState = (int)response.StatusCode == 200 && !response.IsSuccess ? States.Empty : States.Error;
+                ContentState = (int)response.StatusCode == 200 && !response.IsSuccess ? States.NoData : States.Error;
             }
         }
 

@@ -10,7 +10,7 @@ using Valtevel.Resources;
 using Valtevel.Services.Rest;
 using Valtevel.Services.Storages;
 using Valtevel.ViewModels.PopupPages.Base;
-using Rg.Forms.Enumerables;
+using Rg.Forms.Enumerables.StateContainer;
 using Xamarin.Forms;
 
 namespace Valtevel.ViewModels.PopupPages
@@ -25,14 +25,14 @@ namespace Valtevel.ViewModels.PopupPages
 
         private ProfileModel _currentProfile;
 
-        private StateContainer.States _dataState;
+        private States _dataState;
         private string _enteredPinCode;
         private DateTime _repeatPinCodeTime;
 
         private ICommand _closeCommand;
         private ICommand _verifyPinCommand;
 
-        public StateContainer.States DataState
+        public States DataState
         {
             get => _dataState;
             set
@@ -138,14 +138,14 @@ namespace Valtevel.ViewModels.PopupPages
 
         private async void UpdateProfileInfo()
         {
-            DataState = StateContainer.States.Busy;
+            DataState = States.Loading;
             var profile = await _userInfoRestService.GetProfiles();
 
             if (profile.IsSuccess)
             {
                 _currentProfile = profile.Response.Result?
                     .FirstOrDefault(model => model.AgeLimit >= 18);
-                DataState = StateContainer.States.Normal;
+                DataState = States.Normal;
             }
             else
             {
@@ -171,7 +171,7 @@ namespace Valtevel.ViewModels.PopupPages
             if (repeatPinCodeTime > DateTime.Now)
             {
                 CanRepeatTime = new DateTime().Add(repeatPinCodeTime.Subtract(DateTime.Now));
-                DataState = StateContainer.States.Error;
+                DataState = States.Error;
                 return await _completionSource.Task;
             }
 
@@ -213,7 +213,7 @@ namespace Valtevel.ViewModels.PopupPages
                 repeatCount = 0;
                 _userInfoStorage.RepeatPinCodeTime = repeatTime;
                 CanRepeatTime = new DateTime().Add(repeatTime.Subtract(DateTime.Now));
-                DataState = StateContainer.States.Error;
+                DataState = States.Error;
             }
             else
             {

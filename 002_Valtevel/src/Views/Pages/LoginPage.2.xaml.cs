@@ -1,8 +1,8 @@
 using Valtevel.Converters;
 using Valtevel.Markups;
+using Valtevel.Resources;
 using Valtevel.Views.Controls.Buttons;
 using Valtevel.Views.Pages.Base;
-using Rg.Forms.Converters;
 using Rg.Forms.Views.Controls.Buttons;
 using Rg.Forms.Views.Controls.Entries;
 using Rg.Forms.Views.Controls.Gestures;
@@ -20,6 +20,8 @@ namespace Valtevel.Views.Pages
 		/// </summary>
 		private void InitializeComponent()
 		{
+			Title = AppResources.Registration;
+
 			var appResources = Application.Current.Resources;
 			var resources = new ResourceDictionary();
 			Resources = resources;

@@ -27,7 +27,7 @@ namespace Valtevel.Views.Pages
                 ColumnSpacing = 0,
                 BackgroundColor = Color.Black
             };
-            grid.ColumnDefinitions = (ColumnDefinitionCollection)FindStaticResource("ContentGridColumnDefinitions");
+            grid.ColumnDefinitions = (OnIdiom<ColumnDefinitionCollection>)FindStaticResource("ContentGridColumnDefinitions");
 
             var stack = new StackLayout();
             // Column 1 is the content column of the shared "ContentGridColumnDefinitions"; the

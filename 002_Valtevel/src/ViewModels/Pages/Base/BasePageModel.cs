@@ -55,7 +55,7 @@ namespace Valtevel.ViewModels.Pages.Base
         {
             // Pages default to free rotation. Subclasses that lock orientation override this
             // method.
-            _freshRgOrientationService.RequestOrientation = RequestScreenOrientation.Auto;
+            _freshRgOrientationService.RequestOrientation = RequestScreenOrientation.User;
         }
 
         #endregion

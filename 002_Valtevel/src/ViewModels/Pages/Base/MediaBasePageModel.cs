@@ -21,31 +21,31 @@ namespace Valtevel.ViewModels.Pages.Base
 
         public ICommand UpdateCommand { get; }
 
-        public StateContainer.States MediaState
+        public States MediaState
 		{
 			get
 			{
 				if (IsMediaUpdatingError)
 				{
-					return StateContainer.States.Error;
+					return States.Error;
 				}
 
 				if (!IsMediaLoaded && IsMediaUpdating)
 				{
-					return StateContainer.States.Loading;
+					return States.Loading;
 				}
 
 				if (!IsMediaLoaded && !IsMediaUpdating)
 				{
-					return StateContainer.States.NoData;
+					return States.NoData;
 				}
 
 				if (IsMediaLoaded)
 				{
-					return StateContainer.States.Success;
+					return States.Normal;
 				}
 
-				return StateContainer.States.Unknown;
+				return States.Unknown;
 			}
 		}
 
@@ -118,6 +118,7 @@ namespace Valtevel.ViewModels.Pages.Base
                 var playlistsRestResponse = response.Response.Result;
                 _playlist = playlistsRestResponse.Playlists;
                 _medialist =  playlistsRestResponse.Medialist;
+                RaisePropertyChanged(nameof(Playlist));
                 OnMediaChanged();
             } else
             {

@@ -1,5 +1,4 @@
 using Valtevel.Enums.Screen;
-using Rg.Forms.Views.Pages.RgPage;
 using Xamarin.Forms;
 using Rg.FreshMvvm.Pages;
 

@@ -17,6 +17,7 @@ using Rg.Forms.Extensions.Forms;
 namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
 {
     [ContentProperty("Player")]
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class StreamVideoPlayerWrapper : ContentView
     {
         /// <summary>
@@ -132,7 +133,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "IsProgramsVisible",
             returnType: typeof(bool),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: false
+            defaultValue: false,
+            defaultBindingMode: BindingMode.TwoWay
         );
         public bool IsProgramsVisible
         {
@@ -144,7 +146,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "IsDescriptionVisible",
             returnType: typeof(bool),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: false
+            defaultValue: false,
+            defaultBindingMode: BindingMode.TwoWay
         );
         public bool IsDescriptionVisible
         {
@@ -185,7 +188,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "IsControlsVisible",
             returnType: typeof(bool),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: true
+            defaultValue: true,
+            defaultBindingMode: BindingMode.TwoWay
         );
         public bool IsControlsVisible
         {
@@ -260,7 +264,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "IsAutoHideContainersEnabled",
             returnType: typeof(bool),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: false
+            defaultValue: true
         );
         public bool IsAutoHideContainersEnabled
         {
@@ -290,7 +294,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
            propertyName: "Volume",
            returnType: typeof(double),
            declaringType: typeof(StreamVideoPlayerWrapper),
-           defaultValue: 0d
+           defaultValue: 0d,
+           defaultBindingMode: BindingMode.TwoWay
         );
 	    public double Volume
 	    {
@@ -338,7 +343,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "IsPlaying",
             returnType: typeof(bool),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: false
+            defaultValue: false,
+            defaultBindingMode: BindingMode.TwoWay
         );
         public bool IsPlaying
         {

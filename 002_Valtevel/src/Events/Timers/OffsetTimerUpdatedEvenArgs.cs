@@ -1,0 +1,14 @@
+using System;
+
+namespace Valtevel.Events.Timers
+{
+    public class OffsetTimerUpdatedEvenArgs : EventArgs
+    {
+        public DateTime Now { get; }
+
+        public OffsetTimerUpdatedEvenArgs(DateTime now)
+        {
+            Now = now;
+        }
+    }
+}
