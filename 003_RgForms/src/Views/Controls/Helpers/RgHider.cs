@@ -52,9 +52,6 @@ namespace Rg.Forms.Views.Controls.Helpers
             // _content is already null.
             if (IsShow && _content != null)
             {
-                // The parent is restored before Content is set so the view rejoins this wrapper's
-                // tree.
-                _content.Parent = this;
                 Content = _content;
                 _content = null;
             }

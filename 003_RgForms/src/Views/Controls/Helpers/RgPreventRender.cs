@@ -49,7 +49,6 @@ namespace Rg.Forms.Views.Controls.Helpers
             // the content again.
             if (propertyName == nameof(IsRendered) && IsRendered && _content != null)
             {
-                _content.Parent = this;
                 Content = _content;
                 _content = null;
             }
