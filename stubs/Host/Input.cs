@@ -1,4 +1,4 @@
-// Stand-in for touch input: typed lines (tap, hold, release, type, back, rotate, refresh, ok, screen, quit)
+// Stand-in for touch input: typed lines (tap, hold, release, drag, type, back, rotate, refresh, ok, screen, quit)
 // delivered to the views the phone's renderers would deliver touches to.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace Host
 {
     public sealed partial class Phone
     {
-        private const string Help = "commands: tap TEXT | hold TEXT | release | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit";
+        private const string Help = "commands: tap TEXT | hold TEXT | release | drag TEXT DX,DY | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit";
 
         /// <summary>Runs on the main thread; returns a reply to print, or null.</summary>
         private string Command(string line)
@@ -26,6 +26,7 @@ namespace Host
                 case "tap": return Tap(arg, false);
                 case "hold": return Tap(arg, true);
                 case "release": return Release();
+                case "drag": return Drag(arg);
                 case "type": return Type(arg);
                 case "back": return Back();
                 case "rotate": Rotate(); return null;
@@ -180,7 +181,24 @@ namespace Host
             return ((IElementController)element).LogicalChildren.Select(Pullable).FirstOrDefault(e => e != null);
         }
 
+        /// <summary>A finger put down on the element, moved by DX,DY in a few steps and lifted.</summary>
+        private string Drag(string arg)
+        {
+            int space = arg.LastIndexOf(' ');
+            var by = space < 0 ? null : arg.Substring(space + 1).Split(',');
+            if (by == null || !double.TryParse(by[0], out var dx)) return "drag TEXT DX,DY";
+            double dy = by.Length > 1 && double.TryParse(by[1], out var y) ? y : 0;
+            var node = Find(Host.Screen.Walk(), arg.Substring(0, space));
+            if (node == null) return "nothing shows '" + arg.Substring(0, space) + "'";
+            bool handled = false;
+            Touch(node, true, ref handled);
+            if (!handled) return "nothing to drag at '" + arg.Substring(0, space) + "'";
+            MoveHeld(new Point(dx, dy));
+            return Release();
+        }
+
         partial void Touch(Node node, bool hold, ref bool handled);
+        partial void MoveHeld(Point by);
         private string Release()
         {
             string reply = "nothing is held";

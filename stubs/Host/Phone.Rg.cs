@@ -95,6 +95,22 @@ namespace Host
             reply = null;
         }
 
+        /// <summary>Moves the held finger by the offset in four steps; the release then lifts it there.</summary>
+        partial void MoveHeld(Point by)
+        {
+            for (int step = 1; step <= 4; step++)
+                for (int i = 0; i < _held.Count; i++)
+                {
+                    var (view, down) = _held[i];
+                    var move = down.Clone();
+                    move.Action = MotionActions.Move;
+                    move.Position = new Point(move.Position.X + by.X / 4, move.Position.Y + by.Y / 4);
+                    move.ScreenPosition = new Point(move.ScreenPosition.X + by.X / 4, move.ScreenPosition.Y + by.Y / 4);
+                    view.SendTouch(move);
+                    _held[i] = (view, move);
+                }
+        }
+
         private static void Up(List<(RgGesturesView View, MotionEventArgs Args)> sent)
         {
             foreach (var (view, down) in sent)

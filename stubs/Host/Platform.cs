@@ -105,8 +105,10 @@ namespace Host
             }
         }
 
+        private static readonly bool Trace = Environment.GetEnvironmentVariable("HOST_TRACE") == "1";
         private void Execute(Action action)
         {
+            if (Trace) Console.Error.WriteLine("[main] " + action.Method.DeclaringType + "." + action.Method.Name + " " + action.Target);
             try { action(); }
             catch (Exception ex) { Error?.Invoke(ex); }
         }

@@ -9,9 +9,8 @@ namespace Host
         {
             var options = PhoneOptions.FromArgs(args);
             options.Output = Console.Out;
-            Scratch.Use(args, options);
             var phone = Phone.Start(options);
-            Console.WriteLine("commands: tap TEXT | hold TEXT | release | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit");
+            Console.WriteLine("commands: tap TEXT | hold TEXT | release | drag TEXT DX,DY | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit");
             string line;
             while (!phone.Quitted && (line = Console.ReadLine()) != null)
                 phone.Do(line);
