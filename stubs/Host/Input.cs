@@ -11,7 +11,7 @@ namespace Host
 {
     public sealed partial class Phone
     {
-        private const string Help = "commands: tap TEXT | hold TEXT | release | drag TEXT DX,DY | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit";
+        internal const string Help = "commands: tap TEXT | hold TEXT | release | drag TEXT DX,DY | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit";
 
         /// <summary>Runs on the main thread; returns a reply to print, or null.</summary>
         private string Command(string line)
@@ -61,9 +61,7 @@ namespace Host
             }
             // A touch goes to the gestures views around the element (Down, then Up), else to the nearest
             // button, tap recognizer or list row.
-            bool handled = false;
-            Touch(node, hold, ref handled);
-            if (handled) return null;
+            if (Touch(node, hold)) return null;
             if (hold) return "nothing to hold at '" + text + "'";
             return Press(node, null) ? null : "'" + text + "' does not respond to touch";
         }
@@ -190,21 +188,9 @@ namespace Host
             double dy = by.Length > 1 && double.TryParse(by[1], out var y) ? y : 0;
             var node = Find(Host.Screen.Walk(), arg.Substring(0, space));
             if (node == null) return "nothing shows '" + arg.Substring(0, space) + "'";
-            bool handled = false;
-            Touch(node, true, ref handled);
-            if (!handled) return "nothing to drag at '" + arg.Substring(0, space) + "'";
+            if (!Touch(node, true)) return "nothing to drag at '" + arg.Substring(0, space) + "'";
             MoveHeld(new Point(dx, dy));
             return Release();
         }
-
-        partial void Touch(Node node, bool hold, ref bool handled);
-        partial void MoveHeld(Point by);
-        private string Release()
-        {
-            string reply = "nothing is held";
-            ReleaseHeld(ref reply);
-            return reply;
-        }
-        partial void ReleaseHeld(ref string reply);
     }
 }

@@ -1,10 +1,10 @@
-// Stand-in for the product's Android start (MainActivity): the app's services, Config.RestRpcUrl, the App, and the
-// video player's renderer.
+// Stand-in for the product's Android project: the device services it registers, and the renderers of the views that
+// draw themselves (the video player, Rg.Forms' button).
 using System.Collections.Generic;
 using Rg.Forms.Interfaces.Contracts.Services.Device;
 using Rg.Forms.Utils.App;
 using Rg.Forms.Utils.Location;
-using Valtevel;
+using Rg.Forms.Views.Controls.Buttons;
 using Valtevel.Abstractions.Contracts;
 using Valtevel.Views.Controls.Players.StreamVideoPlayer;
 using Xamarin.Forms;
@@ -13,7 +13,7 @@ namespace Host
 {
     public sealed partial class Phone
     {
-        static partial void RegisterServices()
+        private static void RegisterServices()
         {
             DependencyService.Register<IDeviceInfo, HostDeviceInfo>();
             DependencyService.Register<IEmailService, OutboxEmailService>();
@@ -23,12 +23,8 @@ namespace Host
             DependencyService.Register<ILocationUtil, HostLocationUtil>();
         }
 
-        partial void Launch() => Config.RestRpcUrl = Options.Server;
-
-        partial void CreateProductApp(ref Application app) => app = new App();
-
         /// <summary>The video player's renderer: a source that is playing has loaded.</summary>
-        partial void PlayersLoaded()
+        private void PlayersLoaded()
         {
             foreach (var node in Host.Screen.Walk())
                 if (node.Element is StreamVideoPlayer player && player.IsLoading && player.IsPlaying && !string.IsNullOrEmpty(player.Source))
@@ -38,17 +34,24 @@ namespace Host
 
     internal static partial class Screen
     {
-        static partial void AppView(List<Node> nodes, Node node, ref bool handled)
+        /// <summary>Views drawn by their own renderers (Rg.Forms' button, the app's video player); true when done.</summary>
+        private static bool OwnView(List<Node> nodes, Node node)
         {
             switch (node.Element)
             {
+                case RgButton button:
+                    node.Text = button.Text;
+                    node.Line = "[" + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)");
+                    nodes.Add(node);
+                    return true;
                 case StreamVideoPlayer player:
                     node.Text = "video";
                     node.Line = "video: " + (string.IsNullOrEmpty(player.Source) ? "(no source)" : player.Source)
                         + (player.IsPlaying ? " (playing" : " (paused") + (player.IsLoading ? ", loading)" : ")");
                     nodes.Add(node);
-                    handled = true;
-                    break;
+                    return true;
+                default:
+                    return false;
             }
         }
     }

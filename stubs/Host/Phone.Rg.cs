@@ -11,7 +11,6 @@ using Rg.Forms.Events.Gestures;
 using Rg.Forms.Interfaces.Contracts.Services.Device;
 using Rg.Forms.Utils.App;
 using Rg.Forms.Utils.Location;
-using Rg.Forms.Views.Controls.Buttons;
 using Rg.Forms.Views.Controls.Gestures;
 using Rg.Forms.Views.Pages.OrientationPage;
 using Rg.Forms.Views.Pages.RgTabbedPage;
@@ -23,23 +22,21 @@ namespace Host
     {
         private List<(RgGesturesView View, MotionEventArgs Args)> _held;
 
-        partial void Rotated() =>
+        private void Rotated() =>
             HostDeviceOrientationService.Raise(DeviceLandscape ? DeviceOrientation.LandscapeLeft : DeviceOrientation.Portrait);
 
         private static RgOrientationPage OrientationPage() =>
             Host.Screen.ShownPages(Host.Screen.Root()).OfType<RgOrientationPage>().FirstOrDefault();
 
-        partial void AppStatus(ref string requested) => requested = OrientationPage()?.RequestOrientation.ToString();
-
         /// <summary>A request for landscape only (or portrait only) turns the screen whatever the device does.</summary>
-        partial void RequestedLandscape(ref bool? landscape)
+        private static bool? RequestedLandscape()
         {
             var page = OrientationPage();
-            if (page == null) return;
+            if (page == null) return null;
             var request = page.RequestOrientation;
             bool land = (request & RequestScreenOrientation.UserLandscape) != 0;
             bool port = (request & RequestScreenOrientation.UserPortrait) != 0;
-            if (land != port) landscape = land;
+            return land != port ? land : (bool?)null;
         }
 
         /// <summary>
@@ -47,12 +44,12 @@ namespace Host
         /// and one that CancelsTouchesInView keeps it from those inside; the gestures view consumes it, so nothing
         /// above the innermost one gets a click.
         /// </summary>
-        partial void Touch(Node node, bool hold, ref bool handled)
+        private bool Touch(Node node, bool hold)
         {
             var chain = new List<RgGesturesView>();
             for (Element e = node.Element; e != null && !(e is Page); e = e.Parent)
                 if (e is RgGesturesView view && view.IsEnabled) chain.Insert(0, view);
-            if (chain.Count == 0) return;
+            if (chain.Count == 0) return false;
             var targets = new List<RgGesturesView>();
             bool cancelled = false;
             foreach (var view in chain)
@@ -77,26 +74,26 @@ namespace Host
                 view.SendTouch(args);
                 sent.Add((view, args));
             }
-            handled = true;
             if (hold)
             {
                 _held = sent;
-                return;
+                return true;
             }
             Up(sent);
             if (!cancelled) Press(node, chain.Last());
+            return true;
         }
 
-        partial void ReleaseHeld(ref string reply)
+        private string Release()
         {
-            if (_held == null) return;
+            if (_held == null) return "nothing is held";
             Up(_held);
             _held = null;
-            reply = null;
+            return null;
         }
 
         /// <summary>Moves the held finger by the offset in four steps; the release then lifts it there.</summary>
-        partial void MoveHeld(Point by)
+        private void MoveHeld(Point by)
         {
             for (int step = 1; step <= 4; step++)
                 for (int i = 0; i < _held.Count; i++)
@@ -144,12 +141,11 @@ namespace Host
     internal static partial class Screen
     {
         /// <summary>The tab bar of Rg.Forms' RgTabbedPage: one line, the selected tab in brackets.</summary>
-        static partial void RgPage(List<Node> nodes, Page page, int depth, ref bool handled)
+        private static bool TabBar(List<Node> nodes, Page page, int depth)
         {
-            if (!(page is RgTabContainerPage container)) return;
-            handled = true;
+            if (!(page is RgTabContainerPage container)) return false;
             var tabbed = container.Parent?.Parent as RgTabbedPage;
-            if (tabbed != null && !tabbed.IsTabBarVisible) return;
+            if (tabbed != null && !tabbed.IsTabBarVisible) return true;
             var tabs = new List<string>();
             var inner = new List<Node>();
             foreach (var tab in ((IElementController)container.Content).LogicalChildren.OfType<View>())
@@ -162,19 +158,7 @@ namespace Host
             }
             nodes.Add(new Node { Element = container, Depth = depth, Line = "tabs: " + string.Join(" | ", tabs) });
             nodes.AddRange(inner);
-        }
-
-        static partial void RgView(List<Node> nodes, Node node, ref bool handled)
-        {
-            switch (node.Element)
-            {
-                case RgButton button:
-                    node.Text = button.Text;
-                    node.Line = "[" + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)");
-                    nodes.Add(node);
-                    handled = true;
-                    break;
-            }
+            return true;
         }
     }
 

@@ -86,8 +86,8 @@ namespace Host
                 Dialogs.Clear();
                 foreach (var popup in PopupNavigation.Instance.PopupStack.ToList())
                     PopupNavigation.Instance.RemovePageAsync(popup);
-                phone.Launch();
-                phone.App = options.App != null ? options.App() : phone.CreateApp();
+                Valtevel.Config.RestRpcUrl = options.Server;
+                phone.App = options.App != null ? options.App() : new Valtevel.App();
                 Application.Current = phone.App;
                 phone.App.SendStart();
             });
@@ -159,18 +159,12 @@ namespace Host
 
         public string Status()
         {
-            string requested = null;
-            AppStatus(ref requested);
+            string requested = OrientationPage()?.RequestOrientation.ToString();
             return (ScreenLandscape() ? "landscape" : "portrait") + (requested == null ? "" : " (requested " + requested + ")")
                 + ", status bar " + (StatusBarHidden ? "hidden" : "shown");
         }
 
-        private bool ScreenLandscape()
-        {
-            bool? forced = null;
-            RequestedLandscape(ref forced);
-            return forced ?? DeviceLandscape;
-        }
+        private bool ScreenLandscape() => RequestedLandscape() ?? DeviceLandscape;
 
         private void OnError(Exception ex)
         {
@@ -241,7 +235,7 @@ namespace Host
                 attached.Add(visual);
             }
             if (element is ListView list)
-                foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>())
+                foreach (var cell in Host.Screen.Cells(list).OfType<ViewCell>())
                     Attach(cell.View, attached);
             if (element != null)
                 foreach (var child in ((IElementController)element).LogicalChildren)
@@ -254,19 +248,5 @@ namespace Host
             DeviceLandscape = !DeviceLandscape;
             Rotated();
         }
-
-        partial void Launch();
-        partial void PlayersLoaded();
-        partial void Rotated();
-        partial void AppStatus(ref string requested);
-        partial void RequestedLandscape(ref bool? landscape);
-        private Application CreateApp()
-        {
-            Application app = null;
-            CreateProductApp(ref app);
-            return app;
-        }
-        partial void CreateProductApp(ref Application app);
-        static partial void RegisterServices();
     }
 }

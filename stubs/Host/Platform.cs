@@ -24,6 +24,7 @@ namespace Host
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private readonly Thread _thread;
         private int _pendingHttp;
+        private int _awaitingPost;
         private bool _running;
         private long _lastActivity = Stopwatch.GetTimestamp();
 
@@ -41,7 +42,8 @@ namespace Host
                 ShouldListenTo = s => s.Name == "System.Net.Http",
                 Sample = (ref ActivityCreationOptions<ActivityContext> o) => ActivitySamplingResult.PropagationData,
                 ActivityStarted = a => Interlocked.Increment(ref _pendingHttp),
-                ActivityStopped = a => { Interlocked.Decrement(ref _pendingHttp); Touch(); },
+                // The app's continuation of a finished request is the next thing posted to this thread.
+                ActivityStopped = a => { Interlocked.Increment(ref _awaitingPost); Interlocked.Decrement(ref _pendingHttp); Touch(); },
             });
         }
 
@@ -51,6 +53,7 @@ namespace Host
         {
             Touch();
             _queue.Add(action);
+            if (Interlocked.Decrement(ref _awaitingPost) < 0) Interlocked.Increment(ref _awaitingPost);
         }
 
         public override void Post(SendOrPostCallback d, object state) => Run(() => d(state));
@@ -74,15 +77,22 @@ namespace Host
 
         public void Invoke(Action action) => Invoke(() => { action(); return 0; });
 
-        /// <summary>Waits until no work is queued, no HTTP request is in flight and nothing ran for `settle`.</summary>
+        /// <summary>
+        /// Waits until no work is queued, no HTTP request is in flight or waiting for its continuation, and nothing
+        /// ran for `settle` (a continuation that never comes is given up after two seconds).
+        /// </summary>
         public bool WaitIdle(TimeSpan settle, TimeSpan timeout)
         {
             var end = DateTime.UtcNow + timeout;
             while (DateTime.UtcNow < end)
             {
+                var quiet = Stopwatch.GetElapsedTime(Interlocked.Read(ref _lastActivity));
                 if (_queue.Count == 0 && !Volatile.Read(ref _running) && Volatile.Read(ref _pendingHttp) <= 0
-                    && Stopwatch.GetElapsedTime(Interlocked.Read(ref _lastActivity)) >= settle)
+                    && quiet >= settle && (Volatile.Read(ref _awaitingPost) <= 0 || quiet >= TimeSpan.FromSeconds(2)))
+                {
+                    Interlocked.Exchange(ref _awaitingPost, 0);
                     return true;
+                }
                 Thread.Sleep(20);
             }
             return false;
@@ -105,10 +115,8 @@ namespace Host
             }
         }
 
-        private static readonly bool Trace = Environment.GetEnvironmentVariable("HOST_TRACE") == "1";
         private void Execute(Action action)
         {
-            if (Trace) Console.Error.WriteLine("[main] " + action.Method.DeclaringType + "." + action.Method.Name + " " + action.Target);
             try { action(); }
             catch (Exception ex) { Error?.Invoke(ex); }
         }

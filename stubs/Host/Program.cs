@@ -10,7 +10,7 @@ namespace Host
             var options = PhoneOptions.FromArgs(args);
             options.Output = Console.Out;
             var phone = Phone.Start(options);
-            Console.WriteLine("commands: tap TEXT | hold TEXT | release | drag TEXT DX,DY | type LABEL=TEXT | back | outside | rotate | refresh | ok | screen | quit");
+            Console.WriteLine(Phone.Help);
             string line;
             while (!phone.Quitted && (line = Console.ReadLine()) != null)
                 phone.Do(line);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
@@ -66,9 +67,7 @@ namespace Host
         private static void Page(List<Node> nodes, Page page, int depth)
         {
             if (page == null || !page.IsVisible) return;
-            bool handled = false;
-            RgPage(nodes, page, depth, ref handled);
-            if (handled) return;
+            if (TabBar(nodes, page, depth)) return;
             if (page is NavigationPage navigation && navigation.CurrentPage is Page current)
             {
                 if (NavigationPage.GetHasNavigationBar(current))
@@ -92,10 +91,7 @@ namespace Host
         {
             if (element == null || element is VisualElement visual && !visual.IsVisible) return;
             var node = new Node { Element = element, Depth = depth };
-            bool handled = false;
-            RgView(nodes, node, ref handled);
-            if (!handled) AppView(nodes, node, ref handled);
-            if (handled) return;
+            if (OwnView(nodes, node)) return;
             switch (element)
             {
                 case Label label:
@@ -155,10 +151,8 @@ namespace Host
         private static void Rows(List<Node> nodes, ListView list, int depth)
         {
             int row = 0;
-            foreach (var item in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
+            foreach (var cell in Cells(list))
             {
-                var cell = item as Cell;
-                if (cell == null) continue;
                 var inner = new List<Node>();
                 if (cell is ViewCell viewCell) View(inner, viewCell.View, depth + 1);
                 else if (cell is TextCell textCell)
@@ -188,6 +182,32 @@ namespace Host
                 .Select(l => l.Text).LastOrDefault();
         }
 
+        private static readonly ConditionalWeakTable<ListView, Dictionary<object, Cell>> Recycled =
+            new ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
+
+        /// <summary>
+        /// The list's cells, one per item. A recycling list makes new ones on every request (its renderer keeps them),
+        /// so here each item keeps the cell made for it while it is in the list.
+        /// </summary>
+        public static List<Cell> Cells(ListView list)
+        {
+            var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            if (list.CachingStrategy == ListViewCachingStrategy.RetainElement)
+                return templated.ToList();
+            var cells = new List<Cell>();
+            var kept = Recycled.GetOrCreateValue(list);
+            var items = list.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            foreach (var gone in kept.Keys.Where(k => !items.Contains(k)).ToList()) kept.Remove(gone);
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (items[i] == null) continue;
+                if (!kept.TryGetValue(items[i], out var cell))
+                    kept[items[i]] = cell = templated.ActivateContent(i, items[i]);
+                cells.Add(cell);
+            }
+            return cells;
+        }
+
         public static string Name(ImageSource source)
         {
             switch (source)
@@ -210,13 +230,6 @@ namespace Host
             text.Append("+---");
             return text.ToString();
         }
-
-        /// <summary>Rg.Forms' pages (the tab bar); set handled to skip the generic walk.</summary>
-        static partial void RgPage(List<Node> nodes, Page page, int depth, ref bool handled);
-
-        /// <summary>Rg.Forms' and the app's own views (buttons, video player).</summary>
-        static partial void RgView(List<Node> nodes, Node node, ref bool handled);
-        static partial void AppView(List<Node> nodes, Node node, ref bool handled);
 
         /// <summary>Rg.Plugins.Popup's shown popups, drawn over the page, the top one last.</summary>
         public static IEnumerable<Page> Popups() => PopupNavigation.Instance.PopupStack.ToList();
