@@ -170,7 +170,7 @@ namespace Valtevel
                 // Cleared before switching so that a later SetLaunchPage also picks the login
                 // screen.
                 userinfostorage.SessionId = null;
-                SetLoginPage();
+                ((App)Current).SetLoginPage();
             }
 
             // Checked apart from the error code, so a timeout alert can follow either branch

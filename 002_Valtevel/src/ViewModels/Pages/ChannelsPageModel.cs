@@ -468,9 +468,8 @@ namespace Valtevel.ViewModels.Pages
                 var old = Items.Where(data => data is ChannelListModel).Cast<ChannelListModel>().ToList();
                 var current = items.Where(data => data is ChannelListModel).Cast<ChannelListModel>().ToList();
 
-                // Compares channels position by position; the early return fires only when the
-                // last compared index matches, so a list that merely grows or shrinks at the end
-                // is never replaced.
+                // Compares channels position by position; the early return fires only when every
+                // position matches, so a list that grows or shrinks at the end is replaced.
                 var maxCount = Math.Max(current.Count, old.Count);
                 for (var i = 0; i < maxCount; i++)
                 {
