@@ -61,6 +61,9 @@ namespace Valtevel.Tests
         /// <summary>From the signed-in main tabs: opens the category and expands the channel's guide.</summary>
         public static Phone Guide(this Phone phone, string category, string channel)
         {
+            // The rows are read against the clock: keep the test off the top of the hour, where they change.
+            var toHour = 3600 - Now % 3600;
+            if (toHour < 90) Thread.Sleep(TimeSpan.FromSeconds(toHour + 2));
             Shows(phone, "Спорт");
             phone.Do("tap " + category);
             Shows(phone, channel);
