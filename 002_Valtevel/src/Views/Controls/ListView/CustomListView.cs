@@ -1,20 +1,15 @@
 using System;
 using System.Linq;
-using System.Windows.Input;
 using Rg.Forms.Views.Controls.Lists;
 using Xamarin.Forms;
 
 namespace Valtevel.Views.Controls.ListView
 {
     /// <summary>
-    /// Rg's list view that runs ItemSelectedCommand with the selected item (also when selection is
-    /// not allowed) and scrolls to ScrollToItem whenever that changes.
+    /// Rg's list view that scrolls to ScrollToItem whenever that changes.
     /// </summary>
     public class CustomListView : RgListView
     {
-        public new static readonly BindableProperty ItemSelectedCommandProperty =
-            BindableProperty.Create(nameof(ItemSelectedCommand), typeof(ICommand), typeof(CustomListView));
-
         public static readonly BindableProperty ScrollToItemProperty =
             BindableProperty.Create(nameof(ScrollToItem), typeof(object), typeof(CustomListView), propertyChanged: OnScrollToItemChanged);
 
@@ -29,12 +24,6 @@ namespace Valtevel.Views.Controls.ListView
 
         public static readonly BindableProperty IsScrollToItemAnimationEnableProperty =
             BindableProperty.Create(nameof(IsScrollToItemAnimationEnable), typeof(bool), typeof(CustomListView), true);
-
-        public new ICommand ItemSelectedCommand
-        {
-            get { return (ICommand)GetValue(ItemSelectedCommandProperty); }
-            set { SetValue(ItemSelectedCommandProperty, value); }
-        }
 
         public object ScrollToItem
         {
@@ -58,26 +47,6 @@ namespace Valtevel.Views.Controls.ListView
         {
             get { return (bool)GetValue(IsScrollToItemAnimationEnableProperty); }
             set { SetValue(IsScrollToItemAnimationEnableProperty, value); }
-        }
-
-        public CustomListView()
-        {
-            ItemSelected += OnItemSelected;
-        }
-
-        /// <summary>
-        /// The base clears the selection inside its own handler when selection is not allowed,
-        /// which raises this again with no item; only the raise with an item runs the command.
-        /// </summary>
-        private void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
-        {
-            if (e.SelectedItem == null)
-                return;
-
-            var command = ItemSelectedCommand;
-
-            if (command != null && command.CanExecute(e.SelectedItem))
-                command.Execute(e.SelectedItem);
         }
 
         private static void OnScrollToItemChanged(BindableObject bindable, object oldValue, object newValue)

@@ -129,13 +129,14 @@ namespace Rg.Forms.Views.Controls.Lists
             }
             // Setting this to null raises ItemSelected again with no item. That second pass only
             // unmarks the last item, because _selectedItem keeps it.
+            var item = SelectedItem;
             if (!AllowsSelection)
             {
                 SelectedItem = null;
             }
-            if (AllowsSelection || SelectedItem != null)
+            if (AllowsSelection || item != null)
             {
-                ExecuteItemSelectedCommand(SelectedItem, ItemSelectedCommandParameter);
+                ExecuteItemSelectedCommand(item, ItemSelectedCommandParameter);
             }
         }
 
