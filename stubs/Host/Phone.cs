@@ -83,6 +83,7 @@ namespace Host
             PropertiesFile.Path = Path.Combine(options.DataDir, "properties.json");
             _main.Invoke(() =>
             {
+                _main.Relaunch();
                 Dialogs.Clear();
                 foreach (var popup in PopupNavigation.Instance.PopupStack.ToList())
                     PopupNavigation.Instance.RemovePageAsync(popup);

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Diagnostics.Tracing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -25,7 +26,9 @@ namespace Host
         private readonly Thread _thread;
         private int _pendingHttp;
         private int _awaitingPost;
-        private bool _running;
+        /// <summary>Work posted and not yet finished (taken from the queue or not).</summary>
+        private int _unfinished;
+        private int _launch;
         private long _lastActivity = Stopwatch.GetTimestamp();
 
         /// <summary>Runs on the main thread each time the queue runs dry (page sync and printing).</summary>
@@ -37,14 +40,32 @@ namespace Host
             _thread = new Thread(Loop) { IsBackground = true, Name = "main" };
             _thread.Start();
             // In-flight HTTP requests count as pending work, so "idle" waits for the app's network calls.
-            ActivitySource.AddActivityListener(new ActivityListener
+            new HttpRequests { Main = this };
+        }
+
+        /// <summary>
+        /// HttpClient's own events: a request starts on the calling thread (the app's, before anything is sent) and
+        /// stops once its response is read.
+        /// </summary>
+        private sealed class HttpRequests : EventListener
+        {
+            public MainThread Main;
+
+            protected override void OnEventSourceCreated(EventSource source)
             {
-                ShouldListenTo = s => s.Name == "System.Net.Http",
-                Sample = (ref ActivityCreationOptions<ActivityContext> o) => ActivitySamplingResult.PropagationData,
-                ActivityStarted = a => Interlocked.Increment(ref _pendingHttp),
-                // The app's continuation of a finished request is the next thing posted to this thread.
-                ActivityStopped = a => { Interlocked.Increment(ref _awaitingPost); Interlocked.Decrement(ref _pendingHttp); Touch(); },
-            });
+                if (source.Name == "System.Net.Http") EnableEvents(source, EventLevel.Informational);
+            }
+
+            protected override void OnEventWritten(EventWrittenEventArgs e)
+            {
+                if (Main == null) return;
+                if (e.EventName == "RequestStart") Interlocked.Increment(ref Main._pendingHttp);
+                if (e.EventName != "RequestStop") return;
+                // The app's continuation of a finished request is the next await continuation posted to this thread.
+                Interlocked.Increment(ref Main._awaitingPost);
+                Interlocked.Decrement(ref Main._pendingHttp);
+                Main.Touch();
+            }
         }
 
         public bool IsCurrent => Thread.CurrentThread == _thread;
@@ -52,11 +73,18 @@ namespace Host
         public void Run(Action action)
         {
             Touch();
+            Interlocked.Increment(ref _unfinished);
             _queue.Add(action);
+        }
+
+        /// <summary>An await's continuation, which is what a finished request waits for (a timer's tick is not).</summary>
+        private void Continue(Action action)
+        {
+            Run(action);
             if (Interlocked.Decrement(ref _awaitingPost) < 0) Interlocked.Increment(ref _awaitingPost);
         }
 
-        public override void Post(SendOrPostCallback d, object state) => Run(() => d(state));
+        public override void Post(SendOrPostCallback d, object state) => Continue(() => d(state));
 
         public override void Send(SendOrPostCallback d, object state)
         {
@@ -65,6 +93,30 @@ namespace Host
         }
 
         public override SynchronizationContext CreateCopy() => this;
+
+        public int Launch => _launch;
+
+        /// <summary>
+        /// A relaunch starts the app afresh, as a new process would: what the earlier app left posted (the
+        /// continuations of its awaits, its timers) is dropped from then on. Runs on the main thread.
+        /// </summary>
+        public void Relaunch() => SetSynchronizationContext(new LaunchContext(this, ++_launch));
+
+        /// <summary>The main thread's context as one launch of the app sees it.</summary>
+        private sealed class LaunchContext : SynchronizationContext
+        {
+            private readonly MainThread _main;
+            private readonly int _launch;
+
+            public LaunchContext(MainThread main, int launch) { _main = main; _launch = launch; }
+
+            public override void Post(SendOrPostCallback d, object state) =>
+                _main.Continue(() => { if (_main._launch == _launch) d(state); });
+
+            public override void Send(SendOrPostCallback d, object state) => _main.Send(d, state);
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
 
         /// <summary>Runs the function on the main thread and waits for its result.</summary>
         public T Invoke<T>(Func<T> func)
@@ -87,7 +139,7 @@ namespace Host
             while (DateTime.UtcNow < end)
             {
                 var quiet = Stopwatch.GetElapsedTime(Interlocked.Read(ref _lastActivity));
-                if (_queue.Count == 0 && !Volatile.Read(ref _running) && Volatile.Read(ref _pendingHttp) <= 0
+                if (Volatile.Read(ref _unfinished) <= 0 && Volatile.Read(ref _pendingHttp) <= 0
                     && quiet >= settle && (Volatile.Read(ref _awaitingPost) <= 0 || quiet >= TimeSpan.FromSeconds(2)))
                 {
                     Interlocked.Exchange(ref _awaitingPost, 0);
@@ -106,12 +158,11 @@ namespace Host
             while (true)
             {
                 var action = _queue.Take();
-                Volatile.Write(ref _running, true);
                 Execute(action);
                 if (_queue.Count == 0 && Idle != null)
                     Execute(Idle);
                 Touch();
-                Volatile.Write(ref _running, false);
+                Interlocked.Decrement(ref _unfinished);
             }
         }
 
@@ -173,9 +224,10 @@ namespace Host
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            int launch = _main.Launch;
             timer = new Timer(_ => _main.Run(() =>
             {
-                if (callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
+                if (_main.Launch == launch && callback()) timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else timer.Dispose();
             }), null, interval, Timeout.InfiniteTimeSpan);
         }
