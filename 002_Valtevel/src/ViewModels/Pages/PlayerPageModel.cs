@@ -504,8 +504,8 @@ namespace Valtevel.ViewModels.Pages
             switch (deviceOrientation)
             {
                 case DeviceOrientation.Portrait:
-                    // Turning the device back to portrait returns to Auto, which also cancels full
-                    // screen.
+                    // Turning the device back to portrait returns to User (free rotation), which
+                    // also cancels full screen.
                     orientation = RequestScreenOrientation.User;
                     break;
                 case DeviceOrientation.LandscapeRight:
