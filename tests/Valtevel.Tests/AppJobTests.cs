@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Valtevel.Tests
 {
-    /// <summary>One short test a PLAN job (1, 2, 3, 4, 6, 7, 11, 13), each through the app as a user drives it.</summary>
+    /// <summary>One short test a job (launch, sign-in, sign-up, categories, favourites, search, settings, tabs), each through the app as a user drives it.</summary>
     public class AppJobTests : AppTest
     {
         public AppJobTests(ServerFixture fixture) : base(fixture) { }

@@ -76,7 +76,7 @@ namespace Valtevel.Tests
             Assert.True(phone.WaitFor(text, Wait), "'" + text + "' not on\n" + phone.Screen);
     }
 
-    /// <summary>One short test each for PLAN jobs 5 (channel guide), 8 (player), 9 (playlog) and 10 (PIN popup).</summary>
+    /// <summary>One short test a job: the channel guide, the player, the playlog and the PIN popup.</summary>
     public class PlayerJobTests : AppTest
     {
         public PlayerJobTests(ServerFixture fixture) : base(fixture) { }

@@ -123,7 +123,7 @@ namespace Rg.Forms.Platform.Renderers
             {
                 return;
             }
-            // On API 21 and above, unselected rows with the Tapped background type are left
+            // On API 21 and above, unselected rows with the Soft background type are left
             // without the highlight from this method.
             if (item.BackgroundType == Rg.Forms.Enumerables.ListViews.RgViewCallBackgroundType.Soft && !item.Selected && (int)Android.OS.Build.VERSION.SdkInt >= 21)
             {

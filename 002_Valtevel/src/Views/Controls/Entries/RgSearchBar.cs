@@ -95,7 +95,7 @@ namespace Valtevel.Views.Controls.Entries
             entry.SetBinding(Entry.PlaceholderProperty, new Binding(nameof(Placeholder), source: this));
             entry.SetBinding(Entry.TextColorProperty, new Binding(nameof(TextColor), source: this));
             entry.SetBinding(Entry.PlaceholderColorProperty, new Binding(nameof(PlaceholderColor), source: this));
-            entry.SetBinding(RgEntry.HintColorProperty, new Binding(nameof(HintColor), source: this));
+            entry.SetBinding(RgEntry.BackgroundHintColorProperty, new Binding(nameof(HintColor), source: this));
             Grid.SetColumn(entry, 1);
 
             var closeLabel = new Label

@@ -10,19 +10,10 @@ namespace Rg.Forms.Views.Controls.Entries
         public static readonly BindableProperty BackgroundHintColorProperty =
             BindableProperty.Create(nameof(BackgroundHintColor), typeof(Color), typeof(RgEntry), Color.Default);
 
-        public static readonly BindableProperty HintColorProperty =
-            BindableProperty.Create(nameof(HintColor), typeof(Color), typeof(RgEntry), Color.Default);
-
         public Color BackgroundHintColor
         {
             get { return (Color)GetValue(BackgroundHintColorProperty); }
             set { SetValue(BackgroundHintColorProperty, value); }
-        }
-
-        public Color HintColor
-        {
-            get { return (Color)GetValue(HintColorProperty); }
-            set { SetValue(HintColorProperty, value); }
         }
     }
 }
