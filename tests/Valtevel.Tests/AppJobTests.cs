@@ -1,8 +1,12 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using FreshMvvm;
 using Host;
+using Rg.Forms.Data.RgTabbedPage;
+using Valtevel.ViewModels.Pages;
+using Valtevel.Views.Pages.Base;
 using Valtevel.Services.RestRpc;
 using Valtevel.Services.Storages;
 using Xunit;
@@ -216,6 +220,16 @@ namespace Valtevel.Tests
             phone.Do("tap Категории");
             Shows(phone, "== Выберите категорию ==");
             Shows(phone, "tabs: [Категории] | Избранное");
+
+            // Switching by page model finds the tab through its navigation wrapper.
+            var tabs = phone.Invoke(() => (FreshTabbedNavigationPage)FreshIOC.Container.Resolve<IFreshNavigationService>(Constants.DefaultNavigationServiceName));
+            Assert.IsType<SettingsPageModel>(phone.Invoke(() => tabs.SwitchSelectedRootPageModel<SettingsPageModel>().Result));
+            Shows(phone, "tabs: Категории | Избранное | Поиск | [Настройки]");
+
+            // A new set of tabs without the open one: the first of them opens.
+            phone.Invoke(() => tabs.Children = new ObservableCollection<RgTabbedPageConfig>(tabs.Children.Skip(1).Take(2)));
+            Shows(phone, "tabs: [Избранное] | Поиск");
+            Shows(phone, "== Избранное ==");
         }
     }
 }

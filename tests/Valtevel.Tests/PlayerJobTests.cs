@@ -122,6 +122,8 @@ namespace Valtevel.Tests
 
             // The programme list; the current programme's time last appears days ahead: a programme not yet over goes live.
             phone.Do("tap EPG");
+            // 7 days back to 3 days ahead, both ends sent alike: ten days of hourly programmes.
+            Assert.InRange(Tv.Rows(phone).Count, 240, 241);
             phone.Do("tap " + rows[2].Time);
             Tv.Shows(phone, "index.m3u8");
             var live = Tv.Video(phone);

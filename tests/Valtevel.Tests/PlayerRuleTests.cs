@@ -85,6 +85,15 @@ namespace Valtevel.Tests
             phone.Do("back");
             Assert.DoesNotContain("Введите PIN-код", phone.Screen);
             Assert.DoesNotContain("video:", phone.Screen);
+            phone.Quit();
+
+            // petr has no 18+ profile at all: 0000 too.
+            System.IO.Directory.Delete(DataDir, true);
+            phone = SignIn("petr", "petr789").Guide("Кино", "Ночной клуб");
+            phone.Do("tap " + programme);
+            Enter(phone, "0000");
+            Tv.Shows(phone, "video:");
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]

@@ -180,11 +180,37 @@ namespace Valtevel.Tests
                 phone.Do("tap Сохранить");
                 Shows(phone, "PIN-код изменён");
                 Assert.Equal("2468", server.GetProfilePin(21));
+                phone.Quit();
+
+                // petr has no 18+ profile: no PIN to change.
+                Directory.Delete(DataDir, true);
+                phone = SignInTo(url, "petr", "petr789");
+                phone.Do("tap Настройки");
+                Assert.True(phone.WaitFor("Нет данных", Wait), phone.Screen);
+                Hides(phone, "Сохранить");
             }
             finally
             {
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void GuideRepliesWithoutTheServerTimeOpenNothingAndDoNotCrash()
+        {
+            using var relay = new Relay(Fixture.Url);
+            var phone = SignInTo(relay.Url).Guide("Кино", "Кинохит");
+            relay.Drop = ("get_epg", "now");
+            phone.Do("tap " + Tv.Rows(phone)[2].Time);
+            Assert.True(phone.WaitFor("video: (no source)", Wait), phone.Screen);
+            Hides(phone, "(loading");
+            phone.Do("back");
+            phone.Do("tap Кинохит");
+            phone.Do("tap Кинохит");
+            Shows(phone, "Кинохит | +");
+            Hides(phone, "LIVE");
+            Hides(phone, "(loading");
+            Assert.Empty(phone.Errors);
         }
 
         [Fact]

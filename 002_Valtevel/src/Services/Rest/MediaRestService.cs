@@ -24,6 +24,7 @@ namespace Valtevel.Services.Rest
             int? limit = null)
         {
             start = start?.ToUniversalTime().Add(new TimeSpan(3,0,0));
+            stop = stop?.ToUniversalTime().Add(new TimeSpan(3,0,0));
 
 			var parameters = new JObject
             {

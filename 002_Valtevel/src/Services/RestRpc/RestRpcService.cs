@@ -64,8 +64,17 @@ namespace Valtevel.Services.RestRpc
             {
                 var content = await httpResult.Content.ReadAsStringAsync();
 
-                var result = JsonConvert.DeserializeObject<RestRpcResponse<TResult>>(content);
-                var isSuccess = result.Error == null;
+                RestRpcResponse<TResult> result;
+                try
+                {
+                    result = JsonConvert.DeserializeObject<RestRpcResponse<TResult>>(content);
+                }
+                catch (JsonException)
+                {
+                    result = null;
+                }
+                // An empty or unreadable body is a failed call, not a crash.
+                var isSuccess = result != null && result.Error == null;
                 return new RestResponse<TResult>(result, httpResult.StatusCode, isSuccess);
             }
 

@@ -20,7 +20,7 @@ namespace Valtevel.Services.Timers
         public bool IsStarted => _isStarted;
         public DateTime StartDateTime => _startDateTime;
 
-        public DateTime Now => GetRealDateTime(DateTime.Now);
+        public DateTime Now => _isStarted ? GetRealDateTime(DateTime.Now) : _baseDateTime;
         public event EventHandler<TimerUpdatedEventArgs> TimerUpdated;
 
         static RealOffsetTimer()

@@ -298,7 +298,9 @@ namespace Valtevel.ViewModels.Pages
                 // was in flight is closed before this one opens.
                 RemovaAllProgramsAndCollapsChannel();
 
-                if (result.IsSuccess)
+                // A reply without the server time opens nothing, because the timer and the live
+                // flags both need it.
+                if (result.IsSuccess && result.Response.Result.Now != null)
                 {
                     channel.IsExpand = true;
                     var r = result.Response.Result;
@@ -339,11 +341,6 @@ namespace Valtevel.ViewModels.Pages
                     {
                         Items.Insert(index + i + 1, programs.ElementAt(i));
                     }
-
-                    // A successful response without a server time is treated as fatal, because the
-                    // timer and the live flags both need it.
-                    if (r.Now == null)
-                        throw new NullReferenceException(nameof(r.Now) + " can not be null");
 
                     // Live and archive flags are computed once immediately, then refreshed each
                     // minute by the timer from the same base time.

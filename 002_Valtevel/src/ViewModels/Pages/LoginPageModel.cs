@@ -328,12 +328,20 @@ namespace Valtevel.ViewModels.Pages
             }
             else
             {
-                // Only an authentication failure shows a message. Other failures, and responses
-                // with no error body, close the loading dialog without telling the user anything.
+                // This request sends no events, so its failures are told here: wrong credentials,
+                // a server message, or a connection failure.
                 RestErrorCodes? errorCode = restResult.Response?.Error?.CodeName;
                 if (errorCode == RestErrorCodes.AuthenticationFailure)
                 {
                     _dialogs.ShowAlert(AppResources.LoginOrPasswordIsNotCorrect, AppResources.Error, null);
+                }
+                else if (restResult.Response?.Error != null)
+                {
+                    _dialogs.ShowAlert(restResult.Response.Error.Message, AppResources.Error, null);
+                }
+                else if (restResult.StatusCode == System.Net.HttpStatusCode.RequestTimeout)
+                {
+                    _dialogs.ConnectionFailureAlert();
                 }
             }
         }
@@ -410,9 +418,8 @@ namespace Valtevel.ViewModels.Pages
                 OperatorsRestResponse result = restResult.Response.Result;
                 Operators = result.Operators;
 
-                // If the response carries no operator list, operatorsAsString is null and the
-                // ObservableCollection constructor below throws on it.
-                var operatorsAsString = Operators?.Select(model => model.Name).ToList();
+                // With no operator list only the "do not see your provider" entry is listed.
+                var operatorsAsString = Operators?.Select(model => model.Name).ToList() ?? new List<string>();
                 operatorsAsString?.Insert(0, AppResources.DoNotSeeYourProvider);
                 OperatorsNames = new ObservableCollection<string>(operatorsAsString);
 

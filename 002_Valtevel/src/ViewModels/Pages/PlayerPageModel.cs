@@ -546,15 +546,13 @@ namespace Valtevel.ViewModels.Pages
             // The guide is loaded for a window from 7 days back to 3 days ahead of the device
             // clock. Archive positions outside this window have no matching programme.
             var response = await _mediaRestService.GetEpg(ChannelId, DateTime.Now.AddDays(-7), DateTime.Now.AddDays(3));
-            if (response.IsSuccess)
+            // The server's current time is required. The local clock is never used for
+            // RealDateTime, so a reply without it loads nothing.
+            if (response.IsSuccess && response.Response.Result.Now.HasValue)
             {
                 EpgRestResponse epgResponse = response.Response.Result;
                 Programs = epgResponse.Programs.Select(model => new PlayerProgramListModel(model)).ToList();
 
-                // The server's current time is required. The local clock is never used for
-                // RealDateTime, so a missing value aborts the load.
-                if (!epgResponse.Now.HasValue)
-                    throw new NullReferenceException($"{nameof(epgResponse.Now)} can not be null");
                 _realDateTime = new RealDateTime(epgResponse.Now.Value);
                 RealDateTime = _realDateTime.Now;
 

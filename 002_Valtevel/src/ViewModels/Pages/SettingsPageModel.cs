@@ -144,10 +144,10 @@ namespace Valtevel.ViewModels.Pages
             {
                 var profilesList = response.Response.Result;
                 // The first profile with an age limit of 18 or more is the one whose PIN is
-                // managed here. It stays null if there is none.
+                // managed here. With none there is no PIN to change, and no data is shown.
                 ProfileModel profile = profilesList?.FirstOrDefault(model => model.AgeLimit >= 18);
                 _currentProfile = profile;
-                ContentState = States.Normal;
+                ContentState = profile == null ? States.NoData : States.Normal;
             }
             else
             {

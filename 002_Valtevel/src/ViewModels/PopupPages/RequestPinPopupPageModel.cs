@@ -194,7 +194,7 @@ namespace Valtevel.ViewModels.PopupPages
             }
 
             var repeatCount = _userInfoStorage.RepeatPinCodeCount;
-            var checkValue = string.IsNullOrEmpty(_currentProfile.Password) ? "0000" : _currentProfile.Password;
+            var checkValue = string.IsNullOrEmpty(_currentProfile?.Password) ? "0000" : _currentProfile.Password;
             if (EnteredPinCode == checkValue)
             {
                 _userInfoStorage.RepeatPinCodeCount = 0;

@@ -36,6 +36,11 @@ namespace Rg.Forms.Platform.Renderers
         {
             base.OnElementChanged(e);
 
+            if (e.OldElement is not null)
+            {
+                e.OldElement.Items.CollectionChanged -= OnItemsChanged;
+            }
+
             // The layout is rebuilt for every new element, so old buttons never carry over to the
             // new one.
             if (e.NewElement is not null)
@@ -46,8 +51,8 @@ namespace Rg.Forms.Platform.Renderers
 
                 SetNativeControl(horizontalScrollView);
 
-                // Unsubscribed in Dispose; without that the collection would keep this renderer
-                // alive.
+                // Unsubscribed in Dispose or on the next element change; without that the
+                // collection would keep this renderer alive.
                 Element.Items.CollectionChanged += OnItemsChanged;
 
                 UpdateLayoutStyle();
@@ -57,13 +62,13 @@ namespace Rg.Forms.Platform.Renderers
 
         protected override void Dispose(bool disposing)
         {
-            base.Dispose(disposing);
-
-            // Element may already be null here, and then no handler is removed.
+            // Removed before base disposal, which clears Element.
             if (disposing && Element is not null)
             {
                 Element.Items.CollectionChanged -= OnItemsChanged;
             }
+
+            base.Dispose(disposing);
         }
 
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -26,6 +26,12 @@ namespace Rg.Forms.Platform.Renderers
         {
             base.OnElementChanged(e);
 
+            // A detached renderer has no element to show.
+            if (e.NewElement is null)
+            {
+                return;
+            }
+
             // The native control is created once and reused when the element changes.
             if (Control is null)
             {
@@ -37,7 +43,6 @@ namespace Rg.Forms.Platform.Renderers
                 SetNativeControl(checkBox);
             }
 
-            // NewElement is not checked for null, so a change to a null element throws here.
             Control.Text = e.NewElement.Text;
             Control.Checked = e.NewElement.Checked;
 
@@ -154,6 +159,9 @@ namespace Rg.Forms.Platform.Renderers
             {
                 drawable = Resources.GetDrawable(Droid.Resource.Drawable.abc_btn_check_material);
             }
+
+            // Mutated, so the tint below stays on this checkbox and is not shared with the others.
+            drawable = drawable.Mutate();
 
             if (Element.IsEnabled)
             {

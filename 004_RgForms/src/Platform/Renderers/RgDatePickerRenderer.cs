@@ -36,6 +36,7 @@ namespace Rg.Forms.Platform.Renderers
             {
                 case "TextColor":
                 case "HintColor":
+                case "DisabledHintColor":
                 case "IsEnabled":
                 case "DisabledTextColor":
                 case "DisabledOpacity":

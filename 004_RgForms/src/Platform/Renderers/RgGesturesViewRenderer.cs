@@ -76,9 +76,14 @@ namespace Rg.Forms.Platform.Renderers
                 SendTouch(e);
             }
 
-            // Returning true claims the event without passing it to the children.
+            // Returning true claims the event without passing it to the children, and then to this
+            // view's own Touch handler, so the touch is reported here.
             if (_element.CancelsTouchesInView)
             {
+                if (!_element.IsDelegation)
+                {
+                    SendTouch(e);
+                }
                 return true;
             }
 
@@ -198,7 +203,9 @@ namespace Rg.Forms.Platform.Renderers
             int[] location = new int[2];
             view.GetDrawingRect(rect);
             view.GetLocationOnScreen(location);
-            rect.Offset(location[0], location[1]);
+            // The drawing rect starts at the view's scroll offset, which the screen location
+            // already holds.
+            rect.Offset(location[0] - view.ScrollX, location[1] - view.ScrollY);
 
             return rect.Contains((int)x, (int)y);
         }

@@ -8,7 +8,7 @@ using Rg.FreshMvvm.PageModels;
 namespace Valtevel.ViewModels.Pages.Base
 {
     /// <summary>
-    /// Base page model. On every appearance it re-applies orientation and then element visibility,
+    /// Base page model. On every appearance it re-applies element visibility and then orientation,
     /// and subclasses override those two hooks.
     /// </summary>
     public abstract class BasePageModel : RgFreshPageModel
@@ -40,10 +40,10 @@ namespace Valtevel.ViewModels.Pages.Base
         protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
-            // Orientation is applied before visibility, so overrides that set the status bar from
+            // Visibility is applied before orientation, so overrides that set the status bar from
             // orientation are not undone by the default visibility hook.
-            UpdateScreenOrinetation();
             UpdateElementsVisible();
+            UpdateScreenOrinetation();
         }
 
         protected virtual void UpdateElementsVisible()

@@ -61,6 +61,8 @@ namespace Valtevel.Views.Pages.Base
 	            // Wrapping gives the tab its own navigation stack; without it, push and pop in
 	            // this tab use the bare page's navigation.
 	            page = CreateNavigationPage(page);
+	            // The wrapper carries the page model too, so the tab is found by its model type.
+	            page.BindingContext = pageModel;
 	        }
 
 	        var rgTabbedPageConfig = new RgTabbedPageConfig(page, context) {PopToRootIfDisappear = popToRootIfDisappear};

@@ -60,9 +60,10 @@ namespace Rg.Forms.Views.Pages.OrientationPage
         private static void OnPageChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             var orientationPage = (RgOrientationPage)bindable;
-            // The previous page is removed, so the wrapped page is the only internal child.
+            // The previous page is removed, so the wrapped page, if any, is the only internal child.
             orientationPage.PageController.InternalChildren.Clear();
-            orientationPage.PageController.InternalChildren.Add((Page)newvalue);
+            if (newvalue != null)
+                orientationPage.PageController.InternalChildren.Add((Page)newvalue);
         }
 
         protected override bool OnBackButtonPressed()

@@ -169,8 +169,8 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
                 ((INotifyCollectionChanged)oldvalue).CollectionChanged -= tabbedPage.OnChildrenChanged;
             if (newvalue is INotifyCollectionChanged)
                 ((INotifyCollectionChanged)newvalue).CollectionChanged += tabbedPage.OnChildrenChanged;
-            if (tabbedPage.ChildrenChanged != null)
-                tabbedPage.ChildrenChanged(tabbedPage, EventArgs.Empty);
+            // The new configs are numbered and the selection follows them, as on any change.
+            tabbedPage.OnChildrenChanged(newvalue, null);
         }
 
         private void OnChildrenChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -380,9 +380,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
 
                 case "IsControlsAutoHideEnabled":
                 case "ControlsAutoHideDelay":
-                    // This calls the countdown directly, without the paused and open-panel checks
-                    // of UpdateAutoHideTimer.
-                    StartAutoHideTimer();
+                    UpdateAutoHideTimer();
                     break;
 
                 case "IsProgramsVisible":
@@ -436,8 +434,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
         }
 
         /// <summary>
-        /// Panel IsVisible follows the flags only here. Animations move the panels without touching
-        /// IsVisible.
+        /// Panel IsVisible follows the flags here. Animations and drags set it from the shown
+        /// fraction, in Set*ContainerVisibility.
         /// </summary>
         private void UpdateStyles()
         {
@@ -886,7 +884,8 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
         }
 
         /// <summary>
-        /// Both panels are animated toward their current flags, and the method waits for both.
+        /// Each panel left part-way (between 0 and 1) is animated toward its current flag, and the
+        /// method waits for them.
         /// </summary>
         private async void AnimateExpandedContainersToCurrentState()
         {
@@ -894,10 +893,10 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             var programsVisibility = GetProgramsContainerVisibility();
             var descriptionVisibility = GetDescriptionContainerVisibility();
 
-            if (programsVisibility > 0d || programsVisibility < 1d)
+            if (programsVisibility > 0d && programsVisibility < 1d)
                 tasks.Add(AnimateProgramContainerVisibility(IsProgramsVisible));
 
-            if (descriptionVisibility > 0d || descriptionVisibility < 1d)
+            if (descriptionVisibility > 0d && descriptionVisibility < 1d)
                 tasks.Add(AnimateDescriptionContainerVisibility(IsDescriptionVisible));
 
             await Task.WhenAll(tasks);
