@@ -11,13 +11,13 @@ namespace Rg.Forms.FreshMvvm.Views.Pages
     {
         public FreshRgOrientationPage():base()
         {
-            RegisteService();
+            RegisterService();
         }
 
         /// <summary>
-        /// Registes the service.
+        /// Registers the service.
         /// </summary>
-        private void RegisteService()
+        private void RegisterService()
         {
             // Registers this instance, not a type, so the container hands back this page; each
             // newly created page replaces the previous registration and becomes the one later

@@ -151,7 +151,7 @@ namespace Rg.Forms.Platform.Renderers
 
             Drawable drawable;
             // API 21 and later take the theme for resolving the drawable.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 drawable = Resources.GetDrawable(Droid.Resource.Drawable.abc_btn_check_material, Xamarin.Forms.Forms.Context.Theme);
             }

@@ -20,7 +20,7 @@ namespace Rg.Forms.Platform.Renderers
             {
                 // Below API 21 a holo background is set, so that the hint colour filter has a
                 // drawable to tint.
-                if ((int)Android.OS.Build.VERSION.SdkInt < 21)
+                if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.Lollipop)
                 {
                     Control.Background = Resources.GetDrawable(Droid.Resource.Drawable.holo_textfield);
                 }
@@ -51,7 +51,7 @@ namespace Rg.Forms.Platform.Renderers
 
             if (_element.IsEnabled)
             {
-                Control.SetTextColor(((DatePicker)_element).TextColor.ToAndroid());
+                Control.SetTextColor(_element.TextColor.ToAndroid());
                 Control.Alpha = 1f;
             }
             else
@@ -64,7 +64,7 @@ namespace Rg.Forms.Platform.Renderers
                 }
                 else
                 {
-                    Control.SetTextColor(((DatePicker)_element).TextColor.ToAndroid());
+                    Control.SetTextColor(_element.TextColor.ToAndroid());
                 }
 
                 // DisabledOpacity is applied only while disabled; enabled always resets alpha to
@@ -79,7 +79,7 @@ namespace Rg.Forms.Platform.Renderers
             {
                 if (_element.HintColor == Xamarin.Forms.Color.Default)
                 {
-                    Control.Background.SetColorFilter(((DatePicker)_element).TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
+                    Control.Background.SetColorFilter(_element.TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
                 }
                 else
                 {
@@ -104,7 +104,7 @@ namespace Rg.Forms.Platform.Renderers
                 }
                 else
                 {
-                    Control.Background.SetColorFilter(((DatePicker)_element).TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
+                    Control.Background.SetColorFilter(_element.TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop);
                 }
             }
         }

@@ -5,15 +5,15 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-using _Entry = Rg.Forms.Views.Controls.Entries.RgEntry;
+using RgEntry = Rg.Forms.Views.Controls.Entries.RgEntry;
 
-[assembly: ExportRenderer(typeof(_Entry), typeof(Rg.Forms.Platform.Renderers.RgEntryRenderer))]
+[assembly: ExportRenderer(typeof(RgEntry), typeof(Rg.Forms.Platform.Renderers.RgEntryRenderer))]
 
 namespace Rg.Forms.Platform.Renderers
 {
     public class RgEntryRenderer : EntryRenderer
     {
-        private _Entry _element => (_Entry)(Element);
+        private RgEntry _element => (RgEntry)(Element);
 
         protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
         {

@@ -213,10 +213,10 @@ namespace Rg.Forms.Platform.Renderers
         private VisualElement GetElementFromNativeView(View view)
         {
             View v = view;
-            Xamarin.Forms.Platform.Android.IVisualElementRenderer element = null;
+            Xamarin.Forms.Platform.Android.IVisualElementRenderer renderer = null;
 
             // Walks up the view parents until a renderer is found, or returns null at the root.
-            while (element is null)
+            while (renderer is null)
             {
                 if (v is null)
                 {
@@ -225,7 +225,7 @@ namespace Rg.Forms.Platform.Renderers
 
                 if (v is Xamarin.Forms.Platform.Android.IVisualElementRenderer)
                 {
-                    element = v as Xamarin.Forms.Platform.Android.IVisualElementRenderer;
+                    renderer = v as Xamarin.Forms.Platform.Android.IVisualElementRenderer;
                 }
                 else
                 {
@@ -233,7 +233,7 @@ namespace Rg.Forms.Platform.Renderers
                 }
             }
 
-            return element?.Element;
+            return renderer?.Element;
         }
     }
 }

@@ -109,8 +109,7 @@ namespace Rg.Forms.Platform.Renderers
         private void OnTap(MotionActions action, Point position)
         {
             int itemPosition = Control.PointToPosition((int)position.X, (int)position.Y);
-            var gs = Control.GetItemAtPosition(itemPosition);
-            var item = ObjectTypeHelper.Cast<RgListData>(gs);
+            var item = ObjectTypeHelper.Cast<RgListData>(Control.GetItemAtPosition(itemPosition));
             // When the finger is now over a different row or no row, the previous row's highlight
             // is cleared first.
             if (_tappedItem != item)
@@ -125,7 +124,7 @@ namespace Rg.Forms.Platform.Renderers
             }
             // On API 21 and above, unselected rows with the Soft background type are left
             // without the highlight from this method.
-            if (item.BackgroundType == Rg.Forms.Enumerables.ListViews.RgViewCallBackgroundType.Soft && !item.Selected && (int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (item.BackgroundType == Rg.Forms.Enumerables.ListViews.RgViewCallBackgroundType.Soft && !item.Selected && Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 return;
             }

@@ -44,8 +44,8 @@ namespace Rg.Forms.Platform.Renderers
 
         private Android.Graphics.Color GetDefaultHintColor()
         {
-            var defaultTextColor = new TextView(Xamarin.Forms.Forms.Context).CurrentHintTextColor;
-            return new Android.Graphics.Color(defaultTextColor);
+            var defaultHintColor = new TextView(Xamarin.Forms.Forms.Context).CurrentHintTextColor;
+            return new Android.Graphics.Color(defaultHintColor);
         }
 
         private void UpdateHintColor()

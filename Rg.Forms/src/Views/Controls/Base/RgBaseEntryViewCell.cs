@@ -25,8 +25,8 @@ namespace Rg.Forms.Views.Controls.Base
         public static readonly BindableProperty HorizontalTextAlignmentProperty =
             BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(RgBaseEntryViewCell), TextAlignment.Start);
 
-        public static readonly BindableProperty BackgroundHitnColorProperty =
-            BindableProperty.Create(nameof(BackgroundHitnColor), typeof(Color), typeof(RgBaseEntryViewCell), Color.Default);
+        public static readonly BindableProperty BackgroundHintColorProperty =
+            BindableProperty.Create(nameof(BackgroundHintColor), typeof(Color), typeof(RgBaseEntryViewCell), Color.Default);
 
         public static readonly BindableProperty MaxLengthProperty =
             BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(RgBaseEntryViewCell), int.MaxValue);
@@ -73,10 +73,10 @@ namespace Rg.Forms.Views.Controls.Base
         /// <summary>
         /// Passed to the entry's BackgroundHintColor.
         /// </summary>
-        public Color BackgroundHitnColor
+        public Color BackgroundHintColor
         {
-            get { return (Color)GetValue(BackgroundHitnColorProperty); }
-            set { SetValue(BackgroundHitnColorProperty, value); }
+            get { return (Color)GetValue(BackgroundHintColorProperty); }
+            set { SetValue(BackgroundHintColorProperty, value); }
         }
 
         public int MaxLength

@@ -85,7 +85,7 @@ namespace Rg.Forms.Views.Controls.Cells
 			// The binding lasts only while the cell is on screen.
 			View?.SetBinding(VisualElement.BackgroundColorProperty, new Binding("CurrentBackgroundColor"));
 			// Pushes the colours again each time the cell appears.
-			UpdateProperies();
+			UpdateProperties();
 		}
 
 		protected override void OnDisappearing()
@@ -99,14 +99,14 @@ namespace Rg.Forms.Views.Controls.Cells
 			base.OnPropertyChanged(propertyName);
 			if (_propertiesNeedUpdate.Contains(propertyName))
 			{
-				UpdateProperies();
+				UpdateProperties();
 			}
 		}
 
 		#endregion
 
 
-		private void UpdateProperies()
+		private void UpdateProperties()
 		{
 			// Only RgListData items receive the colours. Any other binding context is left
 			// untouched. Color is a struct, so the item gets copies, and a later cell change

@@ -5,28 +5,28 @@ namespace Rg.Forms.Views.Controls.Entries
 {
     /// <summary>
     /// A phone number entry: the text is the country code followed by at most
-    /// ExcludingCodeNumbeMaxLength digits. Emptying the number clears the text.
+    /// ExcludingCodeNumberMaxLength digits. Emptying the number clears the text.
     /// </summary>
     public class RgNumberEntry : RgEntry
     {
-        public static readonly BindableProperty CountryThelephoeCodeProperty =
-            BindableProperty.Create("CountryThelephoeCode", typeof(string), typeof(RgNumberEntry), "+7",
+        public static readonly BindableProperty CountryTelephoneCodeProperty =
+            BindableProperty.Create("CountryTelephoneCode", typeof(string), typeof(RgNumberEntry), "+7",
                 propertyChanged: OnFormatPropertyChanged);
 
-        public static readonly BindableProperty ExcludingCodeNumbeMaxLengthProperty =
-            BindableProperty.Create("ExcludingCodeNumbeMaxLength", typeof(int), typeof(RgNumberEntry), 10,
+        public static readonly BindableProperty ExcludingCodeNumberMaxLengthProperty =
+            BindableProperty.Create("ExcludingCodeNumberMaxLength", typeof(int), typeof(RgNumberEntry), 10,
                 propertyChanged: OnFormatPropertyChanged);
 
-        public string CountryThelephoeCode
+        public string CountryTelephoneCode
         {
-            get { return (string)GetValue(CountryThelephoeCodeProperty); }
-            set { SetValue(CountryThelephoeCodeProperty, value); }
+            get { return (string)GetValue(CountryTelephoneCodeProperty); }
+            set { SetValue(CountryTelephoneCodeProperty, value); }
         }
 
-        public int ExcludingCodeNumbeMaxLength
+        public int ExcludingCodeNumberMaxLength
         {
-            get { return (int)GetValue(ExcludingCodeNumbeMaxLengthProperty); }
-            set { SetValue(ExcludingCodeNumbeMaxLengthProperty, value); }
+            get { return (int)GetValue(ExcludingCodeNumberMaxLengthProperty); }
+            set { SetValue(ExcludingCodeNumberMaxLengthProperty, value); }
         }
 
         public RgNumberEntry()
@@ -55,13 +55,13 @@ namespace Rg.Forms.Views.Controls.Entries
             if (string.IsNullOrEmpty(text))
                 return;
 
-            var code = CountryThelephoeCode ?? string.Empty;
+            var code = CountryTelephoneCode ?? string.Empty;
             if (text == code)
                 return;
 
             var number = text.StartsWith(code) ? text.Substring(code.Length) : text;
             var digits = new string(number.Where(char.IsDigit).ToArray());
-            var maxLength = ExcludingCodeNumbeMaxLength;
+            var maxLength = ExcludingCodeNumberMaxLength;
             if (maxLength >= 0 && digits.Length > maxLength)
                 digits = digits.Substring(0, maxLength);
 

@@ -277,11 +277,11 @@ namespace Rg.Forms.Views.Controls.Gestures
 
                 if (_isLongTap == false)
                 {
-                    var longTapArgs = e.Clone();
+                    var clickArgs = e.Clone();
 
-                    longTapArgs.Action = MotionActions.Click;
+                    clickArgs.Action = MotionActions.Click;
 
-                    SendClickedEvent(longTapArgs);
+                    SendClickedEvent(clickArgs);
                 }
             }
         }
@@ -323,10 +323,8 @@ namespace Rg.Forms.Views.Controls.Gestures
 
             Touched?.Invoke(this, e);
 
-            var command = TouchedCommand;
-
             // With no parameter set, the event args are passed to the command.
-            command?.ExecuteIfCan(TouchedCommandParameter ?? e);
+            TouchedCommand?.ExecuteIfCan(TouchedCommandParameter ?? e);
         }
 
         private void SendTappedEvent(MotionEventArgs e)
@@ -339,9 +337,7 @@ namespace Rg.Forms.Views.Controls.Gestures
 
             Tapped?.Invoke(this, e);
 
-            var command = TappedCommand;
-
-            command?.ExecuteIfCan(TappedCommandParameter ?? e);
+            TappedCommand?.ExecuteIfCan(TappedCommandParameter ?? e);
         }
 
         private void SendClickedEvent(MotionEventArgs e)
@@ -354,9 +350,7 @@ namespace Rg.Forms.Views.Controls.Gestures
 
             Clicked?.Invoke(this, e);
 
-            var command = ClickedCommand;
-
-            command?.ExecuteIfCan(ClickedCommandParameter ?? e);
+            ClickedCommand?.ExecuteIfCan(ClickedCommandParameter ?? e);
         }
 
         private void SendLongTapEvent(MotionEventArgs e)
@@ -369,9 +363,7 @@ namespace Rg.Forms.Views.Controls.Gestures
 
             LongTapped?.Invoke(this, e);
 
-            var command = LongTappedCommand;
-
-            command?.ExecuteIfCan(LongTappedCommandParameter ?? e);
+            LongTappedCommand?.ExecuteIfCan(LongTappedCommandParameter ?? e);
         }
 
         private void SendTouchEventToChildren(MotionEventArgs e)
@@ -445,9 +437,7 @@ namespace Rg.Forms.Views.Controls.Gestures
 
             if (element == null) return true;
 
-            var parents = element.GetParents();
-
-            foreach (var parent in parents)
+            foreach (var parent in element.GetParents())
             {
                 if (ReferenceEquals(parent, sender)) return true;
 
@@ -476,9 +466,7 @@ namespace Rg.Forms.Views.Controls.Gestures
             // is visited.
             if (RgGesturesNotifier.GetShouldNotifyParents(element) == false) return;
 
-            var parents = element.GetParents();
-
-            foreach (var parent in parents)
+            foreach (var parent in element.GetParents())
             {
                 // If the sender is not among the parents, every parent is visited.
                 if (ReferenceEquals(parent, sender)) return;

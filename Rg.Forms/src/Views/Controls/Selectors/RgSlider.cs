@@ -147,8 +147,8 @@ namespace Rg.Forms.Views.Controls.Selectors
         #region Initialize
         public RgSlider()
         {
-            var lineMinus = new BoxView();
-            var lineMax = new BoxView();
+            var minLine = new BoxView();
+            var maxLine = new BoxView();
             // Both gesture views share one start threshold, so dragging the selector and the track
             // react alike.
             var selector = new RgGesturesView { MinStartDistance = MinGestureStartDistance };
@@ -166,8 +166,8 @@ namespace Rg.Forms.Views.Controls.Selectors
             {
                 Children =
                 {
-                    lineMinus,
-                    lineMax,
+                    minLine,
+                    maxLine,
                     gestureView,
                     selector
                 }
@@ -179,8 +179,8 @@ namespace Rg.Forms.Views.Controls.Selectors
 
             _mainLayout = mainLayout;
             _selector = selector;
-            _minLine = lineMinus;
-            _maxLine = lineMax;
+            _minLine = minLine;
+            _maxLine = maxLine;
             Content = mainLayout;
 
             // Layout sizes are not known yet. LayoutChildren recomputes positions once they are.
@@ -272,10 +272,7 @@ namespace Rg.Forms.Views.Controls.Selectors
         /// </param>
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
-            // save the width and height element
-            var realWidth = width;
-            var realHeight = height;
-            base.LayoutChildren(x, y, realWidth, realHeight);
+            base.LayoutChildren(x, y, width, height);
             // Line and selector bounds depend on _mainLayout.Width and Height, so they are
             // recomputed after each layout pass.
             UpdatePositionAndSize();
@@ -470,12 +467,12 @@ namespace Rg.Forms.Views.Controls.Selectors
 
         private double ConvertValueToDelta(double value, double minValue, double maxValue)
         {
-            var range = value - minValue;
-            var percent = maxValue - minValue;
+            var offset = value - minValue;
+            var range = maxValue - minValue;
             // NaN survives Math.Min and Math.Max, so it is checked after clamping. NaN comes from
             // 0/0 when MinValue equals MaxValue and Value equals MinValue. Unequal values with an
             // empty range give ±infinity, which clamps to 0 or 1.
-            var result = Math.Max(0, Math.Min(1, range / percent));
+            var result = Math.Max(0, Math.Min(1, offset / range));
 
             if (double.IsNaN(result))
             {

@@ -15,37 +15,37 @@ namespace Rg.Forms.Views.Controls.ViewCells
         /// <summary>
         /// The country thelephoe code property.
         /// </summary>
-        public static readonly BindableProperty CountryThelephoeCodeProperty =
-            BindableProperty.Create("CountryThelephoeCode", typeof(string), typeof(RgNumberEntryViewCell),
-                RgNumberEntry.CountryThelephoeCodeProperty.DefaultValue, BindingMode.OneWay);
+        public static readonly BindableProperty CountryTelephoneCodeProperty =
+            BindableProperty.Create("CountryTelephoneCode", typeof(string), typeof(RgNumberEntryViewCell),
+                RgNumberEntry.CountryTelephoneCodeProperty.DefaultValue, BindingMode.OneWay);
 
         /// <summary>
         /// Gets or sets the country thelephoe code.
         /// </summary>
         /// <value>The country thelephoe code.</value>
-        public string CountryThelephoeCode
+        public string CountryTelephoneCode
         {
             // Until set, this returns RgNumberEntry's own default, so the bound entry keeps the
             // value it would have without this cell.
-            get { return (string)GetValue(CountryThelephoeCodeProperty); }
-            set { SetValue(CountryThelephoeCodeProperty, value); }
+            get { return (string)GetValue(CountryTelephoneCodeProperty); }
+            set { SetValue(CountryTelephoneCodeProperty, value); }
         }
 
         /// <summary>
         /// The excludingcodenumbemax length property.
         /// </summary>
-        public static readonly BindableProperty ExcludingCodeNumbeMaxLengthProperty =
-            BindableProperty.Create("ExcludingCodeNumbeMaxLength", typeof(int), typeof(RgNumberEntryViewCell),
-                RgNumberEntry.ExcludingCodeNumbeMaxLengthProperty.DefaultValue, BindingMode.OneWay);
+        public static readonly BindableProperty ExcludingCodeNumberMaxLengthProperty =
+            BindableProperty.Create("ExcludingCodeNumberMaxLength", typeof(int), typeof(RgNumberEntryViewCell),
+                RgNumberEntry.ExcludingCodeNumberMaxLengthProperty.DefaultValue, BindingMode.OneWay);
 
         /// <summary>
         /// Gets or sets the excludingcodenumbe max length.
         /// </summary>
         /// <value>The excludingcodenumbe max length.</value>
-        public int ExcludingCodeNumbeMaxLength
+        public int ExcludingCodeNumberMaxLength
         {
-            get { return (int)GetValue(ExcludingCodeNumbeMaxLengthProperty); }
-            set { SetValue(ExcludingCodeNumbeMaxLengthProperty, value); }
+            get { return (int)GetValue(ExcludingCodeNumberMaxLengthProperty); }
+            set { SetValue(ExcludingCodeNumberMaxLengthProperty, value); }
         }
 
         #endregion

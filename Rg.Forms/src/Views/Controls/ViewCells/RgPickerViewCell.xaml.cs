@@ -13,7 +13,7 @@ namespace Rg.Forms.Views.Controls.ViewCells
 		/// TwoWay, so a picker choice flows back to the caller's bound source.
 		/// </summary>
 		public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create("SelectedItem", typeof(object), typeof(RgPickerViewCell), null, BindingMode.TwoWay);
-		public static readonly BindableProperty BackgroundHitnColorProperty = BindableProperty.Create("BackgroundHitnColor", typeof(Color), typeof(RgPickerViewCell), Color.Default);
+		public static readonly BindableProperty BackgroundHintColorProperty = BindableProperty.Create("BackgroundHintColor", typeof(Color), typeof(RgPickerViewCell), Color.Default);
 
 		public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
 
@@ -36,10 +36,10 @@ namespace Rg.Forms.Views.Controls.ViewCells
 			}
 		}
 
-		public Color BackgroundHitnColor
+		public Color BackgroundHintColor
 		{
-			get { return (Color)GetValue(BackgroundHitnColorProperty); }
-			set { SetValue(BackgroundHitnColorProperty, value); }
+			get { return (Color)GetValue(BackgroundHintColorProperty); }
+			set { SetValue(BackgroundHintColorProperty, value); }
 		}
 
 		public RgPickerViewCell()

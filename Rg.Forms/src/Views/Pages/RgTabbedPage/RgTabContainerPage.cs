@@ -80,29 +80,29 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
         private void UpdateTabsLayouts()
         {
             RgTabbedMainLayout mainLayout = _mainLayout;
-            DataTemplate pageTemplate = _mainTabbedPage.TabItemTemplate;
+            DataTemplate tabItemTemplate = _mainTabbedPage.TabItemTemplate;
             
             // Tab views are rebuilt from scratch on every change. With no template or no configs,
             // the bar stays empty.
             mainLayout.Children.Clear();
-            if (pageTemplate == null || _mainTabbedPage.Children.Count == 0)
+            if (tabItemTemplate == null || _mainTabbedPage.Children.Count == 0)
                 return;
             int index = 0;
-            foreach (RgTabbedPageConfig page in _mainTabbedPage.Children)
+            foreach (RgTabbedPageConfig pageConfig in _mainTabbedPage.Children)
             {
-                var template = pageTemplate;
+                var template = tabItemTemplate;
                 var selector = template as DataTemplateSelector;
                 // A selector picks a template for each config.
                 if (selector != null)
-                    template = selector.SelectTemplate(page, this);
+                    template = selector.SelectTemplate(pageConfig, this);
                 var view = template.CreateContent() as View;
                 // The template must produce a View; anything else throws.
                 if (view == null)
                     throw new InvalidCastException(string.Format("{0} should contains {1}", "TabItemTemplate", "View"));
                 // The binding context lets the template bind to the config, and the attached
                 // config lets LayoutTabs find it.
-                view.BindingContext = page;
-                RgTabbedMainLayout.SetTabConfig(view, page);
+                view.BindingContext = pageConfig;
+                RgTabbedMainLayout.SetTabConfig(view, pageConfig);
                 mainLayout.Children.Add(view);
                 index++;
             }

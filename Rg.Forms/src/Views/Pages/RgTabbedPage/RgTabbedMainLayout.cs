@@ -45,8 +45,8 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             // Every child is cast to VisualElement; the tab container adds only Views here.
-            var visares = ElementController.LogicalChildren.Cast<VisualElement>().ToList();
-            _tabbedPage.LayoutTabs(this, visares, new Rectangle(x, y, width, height));
+            var children = ElementController.LogicalChildren.Cast<VisualElement>().ToList();
+            _tabbedPage.LayoutTabs(this, children, new Rectangle(x, y, width, height));
         }
     }
 }

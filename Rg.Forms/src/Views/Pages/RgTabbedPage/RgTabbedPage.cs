@@ -66,8 +66,7 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
         {
             get
             {
-                RgTabbedPageConfig config = CurrentPageConfig;
-                return config?.Page;
+                return CurrentPageConfig?.Page;
             }
         }
 
@@ -227,12 +226,12 @@ namespace Rg.Forms.Views.Pages.RgTabbedPage
             for (var index = 0; index < children.Count; index++)
             {
                 VisualElement element = children[index];
-                var config = GetPageConfigFromTabVew(element);
+                var config = GetPageConfigFromTabView(element);
                 LayoutTab(index, config, element, containerBound);
             }
         }
 
-        protected RgTabbedPageConfig GetPageConfigFromTabVew(Element element)
+        protected RgTabbedPageConfig GetPageConfigFromTabView(Element element)
         {
             return RgTabbedMainLayout.GetTabConfig(element);
         }
