@@ -2,7 +2,7 @@ namespace Valtevel
 {
     public static class Config
     {
-        public const string DefalutPinCode = "0000";
+        public const string DefaultPinCode = "0000";
         /// <summary>
         /// Failed PIN attempts allowed in total; warnings start after
         /// MaxPinRepeatCountBeforeWarning failures.

@@ -40,7 +40,7 @@ namespace Valtevel.Services.RestRpc
         async Task<RestResponse<TResult>> InvokeRpcAsync<TResult>(RestRpcRequest request)
             where TResult : class
         {
-            var handler = new HttpClient()
+            var httpClient = new HttpClient()
             {
                 Timeout = DefaultTimeout
             };
@@ -51,7 +51,7 @@ namespace Valtevel.Services.RestRpc
 
             try
             {
-                httpResult = await handler.PostAsync(
+                httpResult = await httpClient.PostAsync(
 					Config.RestRpcUrl, 
                     new StringContent(serializedMessage, Encoding.UTF8, RpcContentType));
             }

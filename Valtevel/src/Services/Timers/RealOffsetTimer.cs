@@ -13,7 +13,7 @@ namespace Valtevel.Services.Timers
 
         CancellationTokenSource _cancellationTokenSource;
 
-        bool _isUpdatingBegined, _isStarted;
+        bool _isUpdatingBegun, _isStarted;
 
         static readonly TimeSpan DefaultTimerInterval;
 
@@ -101,12 +101,12 @@ namespace Valtevel.Services.Timers
 
         async void BeginUpdating()
         {
-            if (_isUpdatingBegined)
+            if (_isUpdatingBegun)
             {
                 return;
             }
 
-            _isUpdatingBegined = true;
+            _isUpdatingBegun = true;
             CancelUpdating();
 
             _cancellationTokenSource = new CancellationTokenSource();
@@ -139,7 +139,7 @@ namespace Valtevel.Services.Timers
                 _cancellationTokenSource = null;
             }
 
-            _isUpdatingBegined = false;
+            _isUpdatingBegun = false;
         }
 
         void UpdateTime()
@@ -150,7 +150,7 @@ namespace Valtevel.Services.Timers
             }
 
             var nowTime = DateTime.Now;
-            var interval = GetInverval(nowTime);
+            var interval = GetInterval(nowTime);
             var realTime = GetRealDateTime(nowTime);
             _previousDateTime = nowTime;
 
@@ -164,7 +164,7 @@ namespace Valtevel.Services.Timers
             return _baseDateTime + offset;
         }
 
-        TimeSpan GetInverval(DateTime now)
+        TimeSpan GetInterval(DateTime now)
         {
             return now - _previousDateTime;
         }

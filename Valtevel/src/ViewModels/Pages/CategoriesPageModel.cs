@@ -30,7 +30,7 @@ namespace Valtevel.ViewModels.Pages
             await CoreMethods.RgPushPageModel<ChannelsPageModel>(model => model.CategoryId = item.Id);
         }
 
-        protected override void UpdateScreenOrinetation()
+        protected override void UpdateScreenOrientation()
         {
             OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.User;
         }

@@ -243,7 +243,7 @@ namespace Valtevel.ViewModels.Pages
             LoadChannels();
         }
 
-        protected override void UpdateScreenOrinetation()
+        protected override void UpdateScreenOrientation()
         {
             OrientationService.RequestOrientation = Rg.Forms.Enumerables.Device.RequestScreenOrientation.User;
         }
@@ -285,41 +285,41 @@ namespace Valtevel.ViewModels.Pages
             if (SelectedChannelModel.IsExpand)
             {
                 StopTimer();
-                RemovaAllProgramsAndCollapsChannel();
+                RemoveAllProgramsAndCollapseChannel();
             }
             else
             {
                 _dialogs.ShowLoading(AppResources.Loading);
                 // The guide window spans twelve hours either side of the device clock; the
-                // server's own "now" (r.Now) is what later drives the timer.
+                // server's own "now" (epgResponse.Now) is what later drives the timer.
                 var result = await _mediaRestService.GetEpg(channel.Channel.Id, DateTime.Now.AddHours(-12), DateTime.Now.AddHours(12), null);
 
                 // Collapsing happens after the await, so any channel expanded while the request
                 // was in flight is closed before this one opens.
-                RemovaAllProgramsAndCollapsChannel();
+                RemoveAllProgramsAndCollapseChannel();
 
                 // A reply without the server time opens nothing, because the timer and the live
                 // flags both need it.
                 if (result.IsSuccess && result.Response.Result.Now != null)
                 {
                     channel.IsExpand = true;
-                    var r = result.Response.Result;
-                    var channels = r.Programs;
+                    var epgResponse = result.Response.Result;
+                    var epgPrograms = epgResponse.Programs;
 
                     // With more than five programmes the list is trimmed around the one airing
                     // now, keeping two before and two after, so at most five rows are shown. If
                     // nothing is airing at the device time, the full list is kept.
-                    if (channels.Count > 5)
+                    if (epgPrograms.Count > 5)
                     {
                         var dateTimeNow = DateTime.Now;
-                        var currentPrograme = channels.FirstOrDefault(model => model.Start <= dateTimeNow && model.Stop > dateTimeNow);
-                        if (currentPrograme != null)
+                        var currentProgram = epgPrograms.FirstOrDefault(model => model.Start <= dateTimeNow && model.Stop > dateTimeNow);
+                        if (currentProgram != null)
                         {
-                            channels = channels.GetOffset(currentPrograme, 2, 2);
+                            epgPrograms = epgPrograms.GetOffset(currentProgram, 2, 2);
                         }
                     }
 
-                    var programs = channels.Select(model => new ProgramListModel(model)).Cast<RgListData>();
+                    var programs = epgPrograms.Select(model => new ProgramListModel(model)).Cast<RgListData>();
 
                     // An empty guide opens the player live straight away and clears the selection;
                     // execution still continues below with no rows to insert.
@@ -328,7 +328,7 @@ namespace Valtevel.ViewModels.Pages
                         await OpenPlayerPage();
                         SelectedChannelModel = null;
 
-                        RemovaAllProgramsAndCollapsChannel();
+                        RemoveAllProgramsAndCollapseChannel();
                     }
 
                     // The index counts channel rows only, which matches Items because every
@@ -344,8 +344,8 @@ namespace Valtevel.ViewModels.Pages
 
                     // Live and archive flags are computed once immediately, then refreshed each
                     // minute by the timer from the same base time.
-                    SendNeedUpdateProgramsProperties(r.Now.Value);
-                    StartTimer(r.Now.Value);
+                    SendNeedUpdateProgramsProperties(epgResponse.Now.Value);
+                    StartTimer(epgResponse.Now.Value);
                 }
 
                 // Loading is hidden only on this path; the collapse branch never shows it.
@@ -353,7 +353,7 @@ namespace Valtevel.ViewModels.Pages
             }
         }
 
-        private void RemovaAllProgramsAndCollapsChannel()
+        private void RemoveAllProgramsAndCollapseChannel()
         {
             // Iterates over a snapshot because rows are removed from the live collection inside
             // the loop.
@@ -400,7 +400,7 @@ namespace Valtevel.ViewModels.Pages
             if (items == null)
                 return;
 
-            var currentItem = items.Any(data => (data as ProgramListModel)?.IsLive ?? false);
+            var hasLiveProgram = items.Any(data => (data as ProgramListModel)?.IsLive ?? false);
         }
 
 
@@ -532,10 +532,10 @@ namespace Valtevel.ViewModels.Pages
                                                                   // it is used for the live programme and for anything
                                                                   // not in the archive. Archive programmes start five
                                                                   // seconds past their scheduled start.
-                                                                  var nowDateTime = (program.IsLive || (!program.InArchive && !program.IsLive)) ? (DateTime.MaxValue) :
+                                                                  var playerDateTime = (program.IsLive || (!program.InArchive && !program.IsLive)) ? (DateTime.MaxValue) :
                                                                                      (program.Program.Start.AddSeconds(5));
                                                                   model.ChannelId = SelectedChannelModel.Channel.Id;
-                                                                  model.PlayerDateTime = nowDateTime;
+                                                                  model.PlayerDateTime = playerDateTime;
                                                               });
         }
 

@@ -357,9 +357,7 @@ namespace Valtevel.ViewModels.Pages
                              $"Email: {Email}\n" +
                              $"{AppResources.Phone}: {PhoneNumber}\n";
 
-            const string receiver = Config.DefaultRegistrationEmail;
-
-            var sendIsSuccess = _emailService.SendEmail(receiver, "Registration user: " + FullName, message);
+            var sendIsSuccess = _emailService.SendEmail(Config.DefaultRegistrationEmail, "Registration user: " + FullName, message);
 
             if (!sendIsSuccess)
             {
@@ -439,7 +437,7 @@ namespace Valtevel.ViewModels.Pages
 
             _dialogs.HideLoading();
 
-            if ((int)restResult.StatusCode != 200)
+            if (restResult.StatusCode != System.Net.HttpStatusCode.OK)
             {
                 // close registration tab
                 IsRegistration = false;

@@ -449,14 +449,14 @@ namespace Valtevel.ViewModels.Pages
 
         /// <summary>
         /// The base implementation would show the status bar. This page manages it in
-        /// UpdateScreenOrinetation, based on orientation.
+        /// UpdateScreenOrientation, based on orientation.
         /// </summary>
         protected override void UpdateElementsVisible()
         {
             // NOP
         }
 
-        protected override void UpdateScreenOrinetation()
+        protected override void UpdateScreenOrientation()
         {
             OrientationService.RequestOrientation = _currentScreenOrientation;
             // The status bar stays only while the requested orientation allows portrait.
@@ -486,7 +486,7 @@ namespace Valtevel.ViewModels.Pages
             {
                 _currentScreenOrientation = RequestScreenOrientation.User;
             }
-            UpdateScreenOrinetation();
+            UpdateScreenOrientation();
         }
 
         private void OnDeviceOrientationChanged(object sender, DeviceOrientationChangedEventArgs e)
@@ -516,7 +516,7 @@ namespace Valtevel.ViewModels.Pages
                     break;
             }
             _currentScreenOrientation = orientation;
-            UpdateScreenOrinetation();
+            UpdateScreenOrientation();
         }
 
         #endregion
@@ -532,8 +532,7 @@ namespace Valtevel.ViewModels.Pages
 
         private void UpdateChannel()
         {
-            MedialistModel channel = Medialist?.FirstOrDefault(model => model.Id == ChannelId);
-            Channel = channel;
+            Channel = Medialist?.FirstOrDefault(model => model.Id == ChannelId);
         }
 
         #endregion
@@ -705,8 +704,7 @@ namespace Valtevel.ViewModels.Pages
                     // A programme with Start equal to Stop can never match here, so the division
                     // never receives a zero duration.
                     long duration = program.Stop.Ticks - program.Start.Ticks;
-                    double progress = (now.Ticks - program.Start.Ticks) / (double)duration;
-                    model.Progress = progress;
+                    model.Progress = (now.Ticks - program.Start.Ticks) / (double)duration;
                     if (SelectedProgram != model)
                     {
                         SelectedProgram = ScrollToProgram = model;

@@ -153,7 +153,7 @@ namespace Valtevel.ViewModels.Pages
             {
                 // A 200 status that is still not a success is shown as an empty state. Any other
                 // failure is shown as an error.
-                ContentState = (int)response.StatusCode == 200 && !response.IsSuccess ? States.NoData : States.Error;
+                ContentState = response.StatusCode == System.Net.HttpStatusCode.OK && !response.IsSuccess ? States.NoData : States.Error;
             }
         }
 

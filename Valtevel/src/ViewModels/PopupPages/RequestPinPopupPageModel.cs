@@ -139,11 +139,11 @@ namespace Valtevel.ViewModels.PopupPages
         private async void UpdateProfileInfo()
         {
             DataState = States.Loading;
-            var profile = await _userInfoRestService.GetProfiles();
+            var response = await _userInfoRestService.GetProfiles();
 
-            if (profile.IsSuccess)
+            if (response.IsSuccess)
             {
-                _currentProfile = profile.Response.Result?
+                _currentProfile = response.Response.Result?
                     .FirstOrDefault(model => model.AgeLimit >= 18);
                 DataState = States.Normal;
             }
@@ -187,14 +187,13 @@ namespace Valtevel.ViewModels.PopupPages
 
         public void VerifyPin()
         {
-            var lastEnterPinCode = _userInfoStorage.LastEnterPinCode;
-            if (lastEnterPinCode < DateTime.Now.AddMinutes(-10))
+            if (_userInfoStorage.LastEnterPinCode < DateTime.Now.AddMinutes(-10))
             {
                 _userInfoStorage.RepeatPinCodeCount = 0;
             }
 
             var repeatCount = _userInfoStorage.RepeatPinCodeCount;
-            var checkValue = string.IsNullOrEmpty(_currentProfile?.Password) ? "0000" : _currentProfile.Password;
+            var checkValue = string.IsNullOrEmpty(_currentProfile?.Password) ? Config.DefaultPinCode : _currentProfile.Password;
             if (EnteredPinCode == checkValue)
             {
                 _userInfoStorage.RepeatPinCodeCount = 0;
@@ -203,11 +202,11 @@ namespace Valtevel.ViewModels.PopupPages
             }
 
             repeatCount++;
-            if (repeatCount == 3)
+            if (repeatCount == Config.MaxPinRepeatCountBeforeWarning)
             {
                 _dialogs.ShowAlert(AppResources.IfYouForgotYourPin);
             }
-            else if (repeatCount >= 10)
+            else if (repeatCount >= Config.MaxPinRepeatCount)
             {
                 var repeatTime = DateTime.Now.AddHours(1);
                 repeatCount = 0;

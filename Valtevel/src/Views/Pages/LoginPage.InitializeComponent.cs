@@ -89,14 +89,14 @@ namespace Valtevel.Views.Pages
 			var loginTemplateLoader = new LoginTemplateLoader();
 			loginTemplateLoader.parentValues = new object[] { loginTemplate, resources, this };
 			loginTemplateLoader.root = this;
-			((IDataTemplate)loginTemplate).LoadTemplate = new System.Func<object>(loginTemplateLoader.LoadDataTemplate);
+			((IDataTemplate)loginTemplate).LoadTemplate = loginTemplateLoader.LoadDataTemplate;
 			resources.Add("LoginTemplate", loginTemplate);
 
 			var registrationTemplate = new ControlTemplate();
 			var registrationTemplateLoader = new RegistrationTemplateLoader();
 			registrationTemplateLoader.parentValues = new object[] { registrationTemplate, resources, this };
 			registrationTemplateLoader.root = this;
-			((IDataTemplate)registrationTemplate).LoadTemplate = new System.Func<object>(registrationTemplateLoader.LoadDataTemplate);
+			((IDataTemplate)registrationTemplate).LoadTemplate = registrationTemplateLoader.LoadDataTemplate;
 			resources.Add("RegistrationTemplate", registrationTemplate);
 
 			var grid = new Grid
@@ -137,7 +137,7 @@ namespace Valtevel.Views.Pages
 			Grid.SetColumn(signInButton, 0);
 			signInButton.SetBinding(RgGesturesView.ClickedCommandProperty, new Binding("TabButtonClicked"));
 			signInButton.SetValue(RgGesturesView.ClickedCommandParameterProperty, false);
-			signInButton.SetBinding(LineTabButton.IsSelecedProperty, new Binding("IsRegistration", converter: boolReversConverter));
+			signInButton.SetBinding(LineTabButton.IsSelectedProperty, new Binding("IsRegistration", converter: boolReversConverter));
 			signInButton.Text = (string)new LocalizeExtension { Text = "SignIn", Converter = stringToUpperConverter }.ProvideValue(null);
 			grid.Children.Add(signInButton);
 
@@ -146,7 +146,7 @@ namespace Valtevel.Views.Pages
 			Grid.SetColumn(signUpButton, 1);
 			signUpButton.SetBinding(RgGesturesView.ClickedCommandProperty, new Binding("TabButtonClicked"));
 			signUpButton.SetValue(RgGesturesView.ClickedCommandParameterProperty, true);
-			signUpButton.SetBinding(LineTabButton.IsSelecedProperty, new Binding("IsRegistration"));
+			signUpButton.SetBinding(LineTabButton.IsSelectedProperty, new Binding("IsRegistration"));
 			signUpButton.Text = (string)new LocalizeExtension { Text = "SignUp", Converter = stringToUpperConverter }.ProvideValue(null);
 			grid.Children.Add(signUpButton);
 

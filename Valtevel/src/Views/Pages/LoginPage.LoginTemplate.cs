@@ -40,12 +40,12 @@ namespace Valtevel.Views.Pages
             var loginEntry = new RgEntry();
             // ProvideValue is called with a null service provider, so LocalizeExtension must not
             // depend on it.
-            loginEntry.Placeholder = (string)((IMarkupExtension)new LocalizeExtension { Text = "Login" }).ProvideValue(null);
+            loginEntry.Placeholder = (string)new LocalizeExtension { Text = "Login" }.ProvideValue(null);
             loginEntry.SetBinding(Entry.TextProperty, "Login");
             stack.Children.Add(loginEntry);
 
             var passwordEntry = new RgEntry { IsPassword = true };
-            passwordEntry.Placeholder = (string)((IMarkupExtension)new LocalizeExtension { Text = "Password" }).ProvideValue(null);
+            passwordEntry.Placeholder = (string)new LocalizeExtension { Text = "Password" }.ProvideValue(null);
             passwordEntry.SetBinding(Entry.TextProperty, "Password");
             stack.Children.Add(passwordEntry);
 

@@ -7,7 +7,7 @@ namespace Valtevel.Views.Pages
     {
         public LoginPage()
         {
-            // Loads the XAML layout; named elements stay null until this runs.
+            // Builds the page in code (LoginPage.InitializeComponent.cs).
             InitializeComponent();
 
         }

@@ -43,7 +43,7 @@ namespace Valtevel.ViewModels.Pages.Base
             // Visibility is applied before orientation, so overrides that set the status bar from
             // orientation are not undone by the default visibility hook.
             UpdateElementsVisible();
-            UpdateScreenOrinetation();
+            UpdateScreenOrientation();
         }
 
         protected virtual void UpdateElementsVisible()
@@ -51,7 +51,7 @@ namespace Valtevel.ViewModels.Pages.Base
             _statusBarVisibilityHelper.ShowStatusBar();
         }
 
-        protected virtual void UpdateScreenOrinetation()
+        protected virtual void UpdateScreenOrientation()
         {
             // Pages default to free rotation. Subclasses that lock orientation override this
             // method.

@@ -92,8 +92,7 @@ namespace Valtevel.ViewModels.Pages.Base
      
 		protected MediaBasePageModel()
         {
-            var containerBuilder = FreshIOC.Container;
-            _mediaRestService = containerBuilder.Resolve<MediaRestService>();
+            _mediaRestService = FreshIOC.Container.Resolve<MediaRestService>();
             UpdateCommand = new Command(UpdateMedia);
         }
 

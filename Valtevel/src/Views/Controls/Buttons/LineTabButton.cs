@@ -4,7 +4,7 @@ using Xamarin.Forms;
 namespace Valtevel.Views.Controls.Buttons
 {
     /// <summary>
-    /// A tab button: its text, underlined with TintColor while IsSeleced.
+    /// A tab button: its text, underlined with TintColor while IsSelected.
     /// </summary>
     public class LineTabButton : RgGesturesButton
     {
@@ -17,8 +17,8 @@ namespace Valtevel.Views.Controls.Buttons
         public static readonly BindableProperty TintColorProperty =
             BindableProperty.Create(nameof(TintColor), typeof(Color), typeof(LineTabButton), Color.White);
 
-        public static readonly BindableProperty IsSelecedProperty =
-            BindableProperty.Create(nameof(IsSeleced), typeof(bool), typeof(LineTabButton), false);
+        public static readonly BindableProperty IsSelectedProperty =
+            BindableProperty.Create(nameof(IsSelected), typeof(bool), typeof(LineTabButton), false);
 
         public string Text
         {
@@ -38,10 +38,10 @@ namespace Valtevel.Views.Controls.Buttons
             set { SetValue(TintColorProperty, value); }
         }
 
-        public bool IsSeleced
+        public bool IsSelected
         {
-            get { return (bool)GetValue(IsSelecedProperty); }
-            set { SetValue(IsSelecedProperty, value); }
+            get { return (bool)GetValue(IsSelectedProperty); }
+            set { SetValue(IsSelectedProperty, value); }
         }
 
         public LineTabButton()
@@ -61,7 +61,7 @@ namespace Valtevel.Views.Controls.Buttons
                 VerticalOptions = LayoutOptions.End
             };
             line.SetBinding(BoxView.ColorProperty, new Binding(nameof(TintColor), source: this));
-            line.SetBinding(IsVisibleProperty, new Binding(nameof(IsSeleced), source: this));
+            line.SetBinding(IsVisibleProperty, new Binding(nameof(IsSelected), source: this));
 
             var grid = new Grid();
             grid.Children.Add(label);

@@ -18,16 +18,16 @@ namespace Valtevel.Views.Controls.StateContainers
         public static readonly BindableProperty ReConnectCommandProperty =
             BindableProperty.Create("ReConnectCommand", typeof(ICommand), typeof(BaseStateContainer), null, BindingMode.TwoWay);
 
-        public bool ShowReConnectButtom
+        public bool ShowReConnectButton
         {
-            get { return (bool)GetValue(ShowReConnectButtomProperty); }
-            set { SetValue(ShowReConnectButtomProperty, value); }
+            get { return (bool)GetValue(ShowReConnectButtonProperty); }
+            set { SetValue(ShowReConnectButtonProperty, value); }
         }
         /// <summary>
         /// False by default, so the retry button stays hidden until a host sets it.
         /// </summary>
-        public static readonly BindableProperty ShowReConnectButtomProperty =
-            BindableProperty.Create("ShowReConnectButtom", typeof(bool), typeof(BaseStateContainer), false, BindingMode.TwoWay);
+        public static readonly BindableProperty ShowReConnectButtonProperty =
+            BindableProperty.Create("ShowReConnectButton", typeof(bool), typeof(BaseStateContainer), false, BindingMode.TwoWay);
 
 
         public BaseStateContainer()

@@ -8,8 +8,8 @@ namespace Valtevel.Views.Pages.Base
     /// Page that reports whether it is laid out upright or sideways through a bindable property.
     /// </summary>
     public class BaseContentPage : RgFreshContentPage
-    {   public static readonly BindableProperty PageOrientaionProperty = BindableProperty.Create(
-           nameof(PageOrientaion),
+    {   public static readonly BindableProperty PageOrientationProperty = BindableProperty.Create(
+           nameof(PageOrientation),
            typeof(Orientation),
            typeof(BaseContentPage),
            Orientation.Portrait,
@@ -19,12 +19,12 @@ namespace Valtevel.Views.Pages.Base
         /// OneWayToSource binding pushes this value to the view model; the setter is private so
         /// only size changes update it.
         /// </summary>
-        public Orientation PageOrientaion
+        public Orientation PageOrientation
         {
-            get { return (Orientation)GetValue(PageOrientaionProperty); }
+            get { return (Orientation)GetValue(PageOrientationProperty); }
             private set
             {
-                SetValue(PageOrientaionProperty, value);
+                SetValue(PageOrientationProperty, value);
             }
         }
 
@@ -32,10 +32,9 @@ namespace Valtevel.Views.Pages.Base
         {
             base.OnSizeAllocated(width, height);
             // A square size (height equal to width) counts as landscape.
-            Orientation pageOrientation = height > width
+            PageOrientation = height > width
                 ? Orientation.Portrait
                 : Orientation.Landscape;
-            PageOrientaion = pageOrientation;
         }
 
 

@@ -66,7 +66,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
 
         void SetProgramsContainerVisibility(double visibility)
         {
-            var ProgramsContainerWidth = ProgramsContainer.Width;
+            var programsContainerWidth = ProgramsContainer.Width;
 
             // Clamped to 0..1 so drags past either end never over-translate or give negative
             // opacity.
@@ -90,7 +90,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
                         ProgramsContainer.Opacity = 1.0f;
                         // In landscape the panel slides off to the right instead of fading:
                         // visibility 0.25 on a 400-wide panel gives TranslationX 300.
-                        ProgramsContainer.TranslationX = ProgramsContainerWidth * (1.0f - visibility);
+                        ProgramsContainer.TranslationX = programsContainerWidth * (1.0f - visibility);
                         break;
                     }
             }
@@ -98,7 +98,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
 
         void SetDescriptionContainerVisibility(double visibility)
         {
-            var DescriptionContainerHeight = DescriptionContainer.Height;
+            var descriptionContainerHeight = DescriptionContainer.Height;
 
             visibility = Math.Min(1.0f, Math.Max(0.0f, visibility));
 
@@ -118,7 +118,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
                     {
                         // In landscape the description slides down by its unshown fraction while
                         // also fading.
-                        DescriptionContainer.TranslationY = DescriptionContainerHeight * (1.0f - visibility);
+                        DescriptionContainer.TranslationY = descriptionContainerHeight * (1.0f - visibility);
                         break;
                     }
             }

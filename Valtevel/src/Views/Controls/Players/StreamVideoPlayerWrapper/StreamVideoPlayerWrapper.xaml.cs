@@ -41,7 +41,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
         /// <summary>
         /// 3 s = 3000 ms, the unit Task.Delay uses.
         /// </summary>
-        private const int DefaultControlsAuroHideDelay = 3 /* sec */ * 1000 /* ms */;
+        private const int DefaultControlsAutoHideDelay = 3 /* sec */ * 1000 /* ms */;
         private const uint DefaultControlsAnimationsLength = 200;
         private const uint DefaultContainersAnimationLength = 200;
 
@@ -214,7 +214,7 @@ namespace Valtevel.Views.Controls.Players.StreamVideoPlayerWrapper
             propertyName: "ControlsAutoHideDelay",
             returnType: typeof(int),
             declaringType: typeof(StreamVideoPlayerWrapper),
-            defaultValue: DefaultControlsAuroHideDelay
+            defaultValue: DefaultControlsAutoHideDelay
         );
         public int ControlsAutoHideDelay
         {
