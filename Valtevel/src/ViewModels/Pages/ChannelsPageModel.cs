@@ -207,7 +207,7 @@ namespace Valtevel.ViewModels.Pages
 
 			if (IsFavorites)
 			{
-				Title = AppResources.Favorites; ;
+				Title = AppResources.Favorites;
 				return;
 			}
 
