@@ -73,10 +73,10 @@ namespace Valtevel.Views.Pages.Base
         /// <summary>
         /// Removes the page by belonging page model.
         /// </summary>
-        /// <typeparam name="TPage">Type of the page with needed page model.</typeparam>
-        public virtual void RemovePage<TPage>() where TPage : FreshBasePageModel
+        /// <typeparam name="TPageModel">The PageModel of the page that is looked for.</typeparam>
+        public virtual void RemovePage<TPageModel>() where TPageModel : FreshBasePageModel
 	    {
-	        RgTabbedPageConfig config = GetPageConfig<TPage>();
+	        RgTabbedPageConfig config = GetPageConfig<TPageModel>();
 
 	        Children.Remove(config);
 	    }
@@ -84,11 +84,11 @@ namespace Valtevel.Views.Pages.Base
         /// <summary>
         /// Sets current page and returns its <see cref="FreshBasePageModel"/>
         /// </summary>
-        /// <typeparam name="TPage">Type of the page with needed page model.</typeparam>
+        /// <typeparam name="TPageModel">The PageModel of the page that is looked for.</typeparam>
         /// <returns>The page model of current page.</returns>
-	    public virtual FreshBasePageModel SetCurrentPage<TPage>() where TPage : FreshBasePageModel
+	    public virtual FreshBasePageModel SetCurrentPage<TPageModel>() where TPageModel : FreshBasePageModel
 	    {
-	        RgTabbedPageConfig config = GetPageConfig<TPage>();
+	        RgTabbedPageConfig config = GetPageConfig<TPageModel>();
 	        CurrentPageConfig = config;
 
 	        // Returns null if the tab's binding context is not a page model.
@@ -159,11 +159,11 @@ namespace Valtevel.Views.Pages.Base
             return CurrentPageConfig.Page.Navigation;
         }
 
-        private RgTabbedPageConfig GetPageConfig<TPage>() where TPage : FreshBasePageModel
+        private RgTabbedPageConfig GetPageConfig<TPageModel>() where TPageModel : FreshBasePageModel
         {
             // Matches on the exact page model type; a derived model type does not match, and with
             // duplicates the first tab wins.
-            RgTabbedPageConfig config = Children.FirstOrDefault(c => c.Page.BindingContext?.GetType() == typeof(TPage));
+            RgTabbedPageConfig config = Children.FirstOrDefault(c => c.Page.BindingContext?.GetType() == typeof(TPageModel));
 
             if (config == null)
             {
