@@ -4,7 +4,6 @@ using Rg.Forms.Views.Controls.Buttons;
 using Rg.Forms.Views.Controls.Entries;
 using Rg.Forms.Views.Controls.Gestures;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace Valtevel.Views.Pages
 {
